@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class csSimpleTriggerGlow : csSimpleTrigger {
+
+    protected override void OnTrigger() {
+        react.on = _bTrigger;
+    }
+
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class csSimpleHiddenButton : csSimpleButton {
+
+	public override void Update()
+	{
+	
+	}	
+}
