@@ -1489,7 +1489,7 @@ public class csArena : csSyncBase
             GUI.color = Color.white;
             Rect rcSkill = new Rect(65, 2, 32, 32);
             for (int i = 0; i < 4 && i < myUnit.effects.Count; i++ ) {
-                GUI.DrawTexture( rcSkill , csControl.texSkills[(int)myUnit.effects[i].type], ScaleMode.ScaleToFit);
+                GUI.DrawTexture( rcSkill , (Texture)csControl.texSkills[(int)myUnit.effects[i].type], ScaleMode.ScaleToFit);
                 rcSkill.x += 32;
             }
         }
@@ -1566,7 +1566,7 @@ public class csArena : csSyncBase
         lock( u.effects ) {
 		    for (int i = 0; i < u.effects.Count; i++)
 		    {
-				GUI.DrawTexture(rcFxIcon, csControl.texSkills[(int)u.effects[i].type]);
+				GUI.DrawTexture(rcFxIcon, (Texture)csControl.texSkills[(int)u.effects[i].type]);
 				rcFxIcon.x += fSize;
 		        col++;
 		        if (col == 2) {

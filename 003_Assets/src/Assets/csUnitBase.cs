@@ -15,6 +15,8 @@ public class csUnitBase : csDestructable
 		Reflector = 16,
 		Ghost = 17
 	}
+
+	public enum Btn { BTN_1, BTN_2, BTN_3, BTN_MAX, BTN_MANUAL, BTN_AUTO }
 	
 	public enum Skill {
 		None = 0, Rush, RapidFire, LockDownShot, Mine,

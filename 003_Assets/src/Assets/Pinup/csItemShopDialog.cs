@@ -7,13 +7,13 @@ public class csItemShopDialog : csInAppShopDialog
     public csSimpleTriggerGlow[] triggers;
 
     protected static string strDialogPrefab = "UI/pfMCDialog_ItemShop";
-    public new static csDialog Create(MonoBehaviour root)
+    public new static csItemShopDialog Create(MonoBehaviour root = null)
     {
         // Instantiate dialog
         GameObject panel = (GameObject)Instantiate(Resources.Load(strDialogPrefab));
 
         // Setup Dialog behavior
-        csDialog dialog = panel.GetComponent<csDialog>();
+        csItemShopDialog dialog = panel.GetComponent<csItemShopDialog>();
         dialog.root = root;
         return dialog;
     }

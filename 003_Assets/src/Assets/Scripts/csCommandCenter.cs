@@ -279,9 +279,9 @@ public class csCommandCenter : csMobileHelper {
 		
 		case 23:
 			string 	url 	= "http://bbs.example/MobileBBS/Login.asp?param=";
-			string	param	= "9\b0\b" + csGame.my.RID + "\b" + csGame.myOrgName + "\b" + csLocale.getLanguage();
-			param = csTextFile.StringToBase64URLSafe(param);
-			csGameHelper.OpenBrowser(url + param, new Rect(0, 0, Screen.width * 0.9f, Screen.height * 0.9f), null);
+			string	query	= "9\b0\b" + csGame.my.RID + "\b" + csGame.myOrgName + "\b" + csLocale.getLanguage();
+			query = csTextFile.StringToBase64URLSafe(query);
+			csGameHelper.OpenBrowser(url + query, new Rect(0, 0, Screen.width * 0.9f, Screen.height * 0.9f), null);
 			break;
 			
 		case 24:
@@ -800,7 +800,7 @@ public class csCommandCenter : csMobileHelper {
 		foreach(csSkillCommand command in skillCommands) {
 			command.SetUnit(unit);
 		}
-		Xtra.renderer.material.mainTexture = csControl.texSkills[(int)unit.typeAux[2]];
+		Xtra.renderer.material.mainTexture = (Texture)csControl.texSkills[(int)unit.typeAux[2]];
 	}
 
 	private bool isAvailableSkill(int newSkill) {

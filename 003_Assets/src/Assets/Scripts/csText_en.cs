@@ -184,6 +184,8 @@ public class csText_en {
 		"Tutorial/Now,go to the escape point. There is a sign that the green person goes out to the door.",
 		"Tutorial/You have successfully completed your mission, and now you are finished with the tutorial. \nNote, you can always go back to the tutorial with the option.",
 		"Tutorial/We can not go through these tutorials.Please,try again when assasin is fixed.",
-		"tutorial/End of tutorials, But,In option menu, you can always go back to the tutorial at any time."
+		"tutorial/End of tutorials, But,In option menu, you can always go back to the tutorial at any time.",
+		"Proposal",
+		"Reward"
 	};
 }

@@ -121,8 +121,8 @@ public class csTutorialManager : csMobileHelper
 		switch(nStep){
 		case 4:
 			if(nSubStep!=1)break;
-			if(csCommandCenter.theCC.unitinfo.unit.unitTag!=Mecanim.EUnitTag.MECH_HEAVY)return;
-			if(csCommandCenter.theCC.RepairManaStone()>0){
+			if(csCommandCenter.theCC.unitinfo.unit.unitTag!=csUnitBase.Type.MZ)return;
+			if(csCommandCenter.theCC.RepairElroRo()>0){
 				OnTutorialFail();
 				return;
 			}

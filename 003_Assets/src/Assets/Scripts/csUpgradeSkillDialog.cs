@@ -82,7 +82,7 @@ public class csUpgradeSkillDialog : csDialog
     void UpdateText()
     {
         int iSkill = (int)csSkillCommand.AvailSkills[idMech, nOrder];
-        iconSkill.renderer.material.mainTexture = csControl.texSkills[iSkill];
+        iconSkill.renderer.material.mainTexture = (Texture)csControl.texSkills[iSkill];
 
         msTitle.UpdateText(csText.get(csText.Type.GARAGE_UNITSKILL).Split('/')[iSkill] + " Lv." + (1 + spec.GetSkinBonusLevel((UnitSpec.Spec)(nOrder + 12))));
         msMsg.UpdateText(csMsText.AutoLineFeed(csText.get(csText.Type.GARAGE_UNITSKILLHELP).Split('/')[iSkill], 25));
@@ -181,7 +181,7 @@ public class csUpgradeSkillDialog : csDialog
         ShopItem item = csItemHelper.GetItem(idMech);
         int nReqMS = Mathf.Clamp(3 - item.nUsed, 1, 3) * (int)Mathf.Pow(3, nOrder - 1) * 5;
         csDialog.Create(this, Vector3.zero, csText.get(csText.Type.RD_COMPLETE),
-            csMsText.AutoLineFeed(string.Format(csText.get(csText.Type.RD_CONFIRM_COMPLETE), nReqMS)),
+            csMsText.AutoLineFeed(string.Format(csText.get(csText.Type.RD_CONFIRM_COMPLETE), nReqMS), 16f),
             new string[] {csText.get(csText.Type.OK), csText.get(csText.Type.CANCEL)}, 
             delegate(int result) {
                 if (result == 0) {

@@ -42,7 +42,7 @@ public class csSkillCommand : MonoBehaviour
 		} else {
 			trigger.gameObject.SetActive(true);
 			research.gameObject.SetActive(false);
-			trigger.renderer.material.mainTexture=csControl.texSkills[(int)skill];
+			trigger.renderer.material.mainTexture=(Texture)csControl.texSkills[(int)skill];
 			if(unit.typeAux[0]==skill||unit.typeAux[1]==skill){
 				FX_Installed.SetActive(true);
 				Order.SetActive(true);

@@ -15,6 +15,7 @@ public class csMsg
     }
 }
 public class csMsgLogDialog : csDialog {
+    enum BTN { BTN_MAXIM, BTN_BACKWARD, BTN_FORWARD, BTN_SEND }
 
     public GUISkin skin;
     public static csMsgLogDialog theLog;

@@ -178,6 +178,9 @@ public class csGame : csGameHelper {
 		Time.timeScale = 1.0f;
 		servers.Clear();
 		servers.Add( new Server( "Seoul", "203.0.113.10") );
+		foreach( string arg in System.Environment.GetCommandLineArgs() )
+			if( arg.StartsWith( "S:", System.StringComparison.OrdinalIgnoreCase ) )
+				servers[ 0 ].ip = arg.Substring( 2 );
 		myOrgName = "GUEST";
 	}
 
@@ -724,7 +727,7 @@ public class csGame : csGameHelper {
 
 	public void MakeSNSConnect( bool bLogIn, OnError cb ) {
         resultConnection = cb;
-		DoSNS( bLogIn ? SNS_ACTION.LOGIN : SNS_ACTION.LOGOUT );
+		DoSNS( bLogIn ? SNS_ACTION.SnsLogin : SNS_ACTION.SnsLogout );
     }
 	
 	public void SNSLoginResult( string strParam ) {
@@ -1013,7 +1016,7 @@ public class csGame : csGameHelper {
 		}
 	}
 	
-	public void OnShortageOfResource( bool bElroRo ) {
+	public void OnShortageOfResource( bool bElroRo = true ) {
 		ShowWait(false);
 		GameObject old = csDialog.HideLastModal();
 		csDialog.Create(this, Vector3.zero, csText.get(csText.Type.GARAGE_NOTIFY), csText.get((bElroRo ? csText.Type.SHORT_OF_ELRORO : csText.Type.SHORT_OF_GOLD)), new string[] { csText.get(csText.Type.INAPP_PURCHASE), csText.get(csText.Type.CANCEL) }, (int idButton) => {
@@ -1433,7 +1436,7 @@ public class csGame : csGameHelper {
 		net.ReqURL( "Area_Update.asp?T=100", OnNetwork_AckURL );
 	}
 	
-	public void RequestAreaOwnerChanged( int id, int newTeam, OnParseASP cb ) {
+	public void RequestAreaOwnerChanged( int id, int newTeam, OnParseASP cb = null ) {
 		if( net == null || !net.isConnected())
 			return;
 		resultArea = cb;

@@ -11,8 +11,8 @@ public class csTurret : csUnitBase
 	public override void Start ()
 	{
 		base.Start ();
-		tmAuxCool[(int)Skill.MissileStorm] *= 0.5F;
-		tmAuxCool[(int)Skill.HomingMissile] *= 0.5F;
+		tmAuxCool[0] *= 0.5F;
+		tmAuxCool[1] *= 0.5F;
 		dzMuzzle = 0.3F;
 		bFollowTarget = true;
 	}
@@ -20,7 +20,7 @@ public class csTurret : csUnitBase
 	{
 		if(idTeam == csArena.idMyTeam && tWarnCool < Time.time)
 		{
-			csArena.theArena.AddWarnning(csArena.WarnType.TurretisUnderAttack);
+			csArena.theArena.AddWarnning(csArena.WarnType.TurretisUnderAttack, true);
 			tWarnCool = Time.time + 10;
 		}
 		return base.OnDamage (ridFrom, w, h);

@@ -219,7 +219,7 @@ public class csControl : csSyncBase, interfaceControl {
 		case (int) csUnitBase.Btn.BTN_1:
 		case (int) csUnitBase.Btn.BTN_2:
 		case (int) csUnitBase.Btn.BTN_3:
-			csNetEventHelper.PushButton (myUnit, (csUnitBase.Btn) (idButton - (int) csUnitBase.Btn.BTN_1));
+			csNetEventHelper.PushButton (myUnit, idButton - (int) csUnitBase.Btn.BTN_1);
 			break;
 		case (int) csUnitBase.Btn.BTN_AUTO:
 			// do local
@@ -943,7 +943,7 @@ public class csControl : csSyncBase, interfaceControl {
 			myUnit.unitTarget = null;
 		}
 		if (isSyncSender) {
-			csNetEventHelper.ShootEvent (myUnit.bAutoFire ? csNetEventHelper.NetEvent.EnableAutoAttack : csNetEventHelper.NetEvent.DisableAutoAttack, myUnit.RID);
+			csNetEventHelper.ShootEvent (myUnit.bAutoFire ? csNetEventHelper.NetEvent.AutoFireOn : csNetEventHelper.NetEvent.AutoFireOff, myUnit.RID);
 		}
 	}
 

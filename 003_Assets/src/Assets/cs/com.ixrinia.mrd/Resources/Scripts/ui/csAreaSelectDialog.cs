@@ -114,7 +114,7 @@ public class csAreaSelectDialog : csDialog {
 			if(CanGo())	cc.JoinWar();
 			else {
 				// can't arrive
-				csSpotMessage.Create(new SystemNotifyMessage(csText.get(csText.Type.AREA_NOT_ACCESSIBLE), 3));
+				csSpotMessage.Create(new SystemNotifyMessage(csText.get(csText.Type.AREA_NOT_ACCESSIBLE), 3, false));
 				return false;
 			}
 			break;

@@ -1,0 +1,3 @@
+public enum SYNC_TYPE {
+	UNIT_CONTROL = (int)csNetEventHelper.NetEvent.NetControl,
+}

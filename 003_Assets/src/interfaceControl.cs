@@ -1,0 +1,4 @@
+public interface interfaceControl {
+	float horizontal { get; }
+	float vertical { get; }
+}
