@@ -48,7 +48,7 @@ public static class Program {
                 next += Step * 1000;
                 int sleep = (int)(next - clock.ElapsedMilliseconds);
                 if (sleep > 0) Thread.Sleep(sleep);
-            }
+            } else Thread.Sleep(2);
         }
         Console.Out.Flush();
         return 0;
@@ -106,7 +106,9 @@ public static class Commands {
     public static bool Tap(string name) {
         GameObject go = Find(name);
         Camera cam = go == null ? null : CameraOf(go);
-        if (cam == null) { Console.WriteLine("no object on screen named " + name); return false; }
+        Vector2? button = ScreenReport.ButtonAt(name.Trim('[', ']'));
+        if (cam == null && button != null) { InputFeed.Tap(button.Value); return true; }
+        if (cam == null) { Console.WriteLine("no object or button on screen named " + name); return false; }
         Collider c = go.collider;
         Vector3 p = cam.WorldToScreenPoint(c != null ? c.bounds.center : go.transform.position);
         InputFeed.Tap(new Vector2(p.x, p.y));

@@ -412,7 +412,11 @@ namespace UnityEngine {
         public static void LogWarning(object message, Object context) { LogWarning(message); }
         public static void LogError(object message) { Engine.errorCount++; Write("error: ", message); }
         public static void LogError(object message, Object context) { LogError(message); }
-        public static void LogException(Exception e) { Engine.errorCount++; Write("exception: ", e); }
+        public static void LogException(Exception e) {
+            Engine.errorCount++;
+            string[] stack = (e.StackTrace ?? "").Split('\n');
+            Write("exception: ", e.GetType().Name + ": " + e.Message + (stack.Length > 0 ? " " + stack[0].Trim() : ""));
+        }
         public static void DrawLine(Vector3 start, Vector3 end, Color color = default(Color), float duration = 0f) { }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color = default(Color), float duration = 0f) { }
         public static void Break() { }

@@ -37,12 +37,18 @@ namespace UnityEngine {
         public static void Label(Rect position, string text) { Record(text); }
         public static void Label(Rect position, string text, GUIStyle style) { Record(text); }
         public static void Box(Rect position, string text) { Record(text); }
-        public static bool Button(Rect position, string text) {
+        // A button's label and where it is on screen (origin bottom-left), so the Player can tap it.
+        static void RecordButton(Rect r, string text) {
             Record("[" + text + "]");
+            Vector3 p = matrix.MultiplyPoint(new Vector3(r.center.x + Offset.x, r.center.y + Offset.y, 0f));
+            if (!string.IsNullOrEmpty(text)) ScreenReport.buttons[text] = new Vector2(p.x, Screen.height - p.y);
+        }
+        public static bool Button(Rect position, string text) {
+            RecordButton(position, text);
             return Clicked(position);
         }
         public static bool Toggle(Rect position, bool value, string text) {
-            Record("[" + text + "]");
+            RecordButton(position, text);
             return Clicked(position) ? !value : value;
         }
         public static void DrawTexture(Rect position, Texture image) { }
@@ -156,7 +162,14 @@ namespace UnityEngine {
     // The texts on screen in the last finished frame: active text components of the scene, then what GUI calls drew.
     public static class ScreenReport {
         internal static readonly List<string> frame = new List<string>();
+        internal static Dictionary<string, Vector2> buttons = new Dictionary<string, Vector2>();
         static List<string> last = new List<string>();
+        static Dictionary<string, Vector2> lastButtons = new Dictionary<string, Vector2>();
+
+        // The screen point of a GUI button drawn in the last frame, by its label.
+        public static Vector2? ButtonAt(string label) {
+            return lastButtons.TryGetValue(label, out Vector2 p) ? p : (Vector2?)null;
+        }
 
         public static List<string> Lines() { return new List<string>(last); }
 
@@ -171,11 +184,13 @@ namespace UnityEngine {
             }
             lines.AddRange(frame);
             last = lines;
+            lastButtons = buttons;
+            buttons = new Dictionary<string, Vector2>();
         }
 
         [ModuleInitializer]
         internal static void Init() {
-            Engine.BeforeGUI += () => { frame.Clear(); GUI.Reset(); };
+            Engine.BeforeGUI += () => { frame.Clear(); buttons.Clear(); GUI.Reset(); };
             Engine.AfterFrame += Snapshot;
             Engine.SceneCleared += () => { frame.Clear(); last = new List<string>(); GUI.Reset(); TouchScreenKeyboard.Clear(); };
         }

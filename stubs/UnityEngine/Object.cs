@@ -285,14 +285,22 @@ namespace UnityEngine {
 
     // Copies an object tree as Unity's Instantiate does: serialized fields are copied, references inside the copy remapped.
     static class Cloner {
+        // A copy of the tree that is not in the scene yet.
+        internal static GameObject CloneDetached(GameObject srcGo) { return Copy(srcGo, new Dictionary<Object, Object>()); }
+
+        static GameObject Copy(GameObject srcGo, Dictionary<Object, Object> map) {
+            GameObject copy = CopyTree(srcGo.transform, null, map);
+            foreach (KeyValuePair<Object, Object> pair in map)
+                if (pair.Key is Component && !(pair.Key is Transform)) CopyFields(pair.Key, pair.Value, map);
+            return copy;
+        }
+
         public static Object Clone(Object original, Vector3? position, Quaternion? rotation) {
             if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject srcGo = original as GameObject ?? ((Component)original).gameObject;
             Dictionary<Object, Object> map = new Dictionary<Object, Object>();
-            GameObject copy = CopyTree(srcGo.transform, null, map);
+            GameObject copy = Copy(srcGo, map);
             copy.name = srcGo.name + "(Clone)";
-            foreach (KeyValuePair<Object, Object> pair in map)
-                if (pair.Key is Component && !(pair.Key is Transform)) CopyFields(pair.Key, pair.Value, map);
             if (position.HasValue) copy.transform.position = position.Value;
             if (rotation.HasValue) copy.transform.rotation = rotation.Value;
             Engine.AddTree(copy);
