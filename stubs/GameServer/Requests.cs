@@ -1,7 +1,8 @@
 // Stand-in for the game's own server: the ReqURL answers, in csTextFile's format, computed from accounts, mail, items and areas kept in memory.
-// Every answer opens with "#1 <ASP key> <result> ...". Owned items (scene 100): "@ id count param when" (when = unix seconds);
-// a unit (id 0..4) has count = research step, param = skill bits, when = ready time, and its spec as the text line.
-// Catalogue (scene 101): "@ id 0 param enable price" + name, description, SKU lines (SKU only for store items, paid in the store).
+// Every answer opens with "#1 <ASP key> <result> ...". Owned items (scene 100): "@ id used param when" (when = unix seconds):
+// a unit (id 0..4) has used = research step, param = skill bits, when = ready time, and its spec as the text line; others param = count.
+// Catalogue (scene 101): "@ id goldPrice level enable msPrice" + name, description, SKU lines (a skin's SKU line is its bonus).
+// Ids as csItemHelper groups them: 1000~1004 store items (paid in the store only), 7000~ gold, 7100+skill, 7200+unit+5*n skins, 8000~ flags.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -34,7 +35,7 @@ namespace GameServerStandIn {
     }
 
     public class Goods {
-        public int id, param, price;
+        public int id, gold, ms, level, param;
         public string name, sku = "";
     }
 
@@ -67,14 +68,14 @@ namespace GameServerStandIn {
                 for (int i = 1; i <= 7; i++)
                     areas.Add(new Area { id = j * 10 + i, team = i < 4 ? 0 : i > 4 ? 1 : -1, defLevel = Math.Abs(4 - i) + 1,
                         level = 5 - Math.Abs(4 - i), unitLevel = j + 1, scene = "Arena0" + (j * 10 + i) % 3 });
-            int[] ms = { 10, 55, 275, 600 }, won = { 2200, 11000, 55000, 110000 };
-            for (int i = 0; i < 4; i++) goods.Add(new Goods { id = 1000 + i, param = ms[i], price = won[i], name = ms[i] + " MS", sku = "ms" + ms[i] });
-            goods.Add(new Goods { id = 1004, price = 3300, name = "No Ads", sku = "noads" });
+            int[] ms = { 10, 55, 275, 600 };
+            for (int i = 0; i < 4; i++) goods.Add(new Goods { id = 1000 + i, name = ms[i] + " MS", sku = "ms" + ms[i] });
+            goods.Add(new Goods { id = 1004, name = "No Ads", sku = "noads" });
             int[] gold = { 1000, 5500, 12000 }, cost = { 10, 50, 100 };
-            for (int i = 0; i < 3; i++) goods.Add(new Goods { id = 2001 + i, param = gold[i], price = cost[i], name = gold[i] + " G" });
-            foreach (int s in new[] { 2, 9, 13, 14 }) goods.Add(new Goods { id = 7100 + s, param = 3, price = 5, name = "Extra skill x3" });
-            for (int i = 7205; i < 7215; i++) goods.Add(new Goods { id = i, price = 3000, name = "Skin" });
-            foreach (int f in new[] { 8001, 8003, 8004, 8005 }) goods.Add(new Goods { id = f, price = 1000, name = "Flag" });
+            for (int i = 0; i < 3; i++) goods.Add(new Goods { id = 7001 + i, param = gold[i], ms = cost[i], name = gold[i] + " G" });
+            foreach (int s in new[] { 2, 9, 13, 14 }) goods.Add(new Goods { id = 7100 + s, param = 3, ms = 5, name = "Extra skill x3" });
+            for (int i = 7205; i < 7215; i++) goods.Add(new Goods { id = i, gold = 3000, name = "Skin", sku = i < 7210 ? "Ab" : "Bb" });
+            foreach (int f in new[] { 8001, 8003, 8004, 8005 }) goods.Add(new Goods { id = f, gold = 1000, name = "Flag" });
         }
 
         static long Now() { return DateTimeOffset.UtcNow.ToUnixTimeSeconds(); }
@@ -205,13 +206,14 @@ namespace GameServerStandIn {
             int w = I(p, "W"), id = I(p, "C"), param = I(p, "P"), rslt = id, lack = 0;
             Mech m = MechOf(a, id);
             Goods g = goods.Find(o => o.id == id);
-            if ((w == 1 || w == 3) && (g == null || g.sku.Length > 0) || w >= 4 && m == null) return Error("No such item " + id);
+            int price = g == null ? 0 : w == 1 ? g.ms : g.gold;
+            if ((w == 1 || w == 3) && price <= 0 || w >= 4 && m == null) return Error("Not for sale this way: " + id);
             switch (w) {
             case -1: case 0: rslt = 0; break;
             case 1: case 3:
-                if ((w == 1 ? a.MS : a.Gold) < g.price) { lack = w == 1 ? 8 : 9; break; }
-                if (w == 1) a.MS -= g.price; else a.Gold -= g.price;
-                if (id > 2000 && id < 2100) a.Gold += g.param;
+                if ((w == 1 ? a.MS : a.Gold) < price) { lack = w == 1 ? 8 : 9; break; }
+                if (w == 1) a.MS -= price; else a.Gold -= price;
+                if (id >= 7000 && id < 7100) a.Gold += g.param;
                 else a.items[id] = (a.items.TryGetValue(id, out int n) ? n : 0) + Math.Max(g.param, 1);
                 break;
             case 2:
@@ -237,10 +239,10 @@ namespace GameServerStandIn {
             if (lack > 0) return R(5, -1).Scene(lack, lack == 8 ? a.MS : a.Gold).ToString();
             Text t = R(5, rslt).Scene(8, a.MS).Scene(9, a.Gold).Scene(7, a.Gadget).Scene(6, a.Researched).Scene(100);
             for (int u = 0; u < 5; u++) t.Record(u, a.mechs[u].step, a.mechs[u].skills, a.mechs[u].ready).Line(a.mechs[u].spec);
-            foreach (KeyValuePair<int, int> it in a.items) t.Record(it.Key, it.Value, 0, 0);
+            foreach (KeyValuePair<int, int> it in a.items) t.Record(it.Key, 0, it.Value, 0);
             if (w == -1) {
                 t.Scene(101);
-                foreach (Goods o in goods) t.Record(o.id, 0, o.param, 1, o.price).Line(o.name).Line(o.name).Line(o.sku);
+                foreach (Goods o in goods) t.Record(o.id, o.gold, o.level, 1, o.ms).Line(o.name).Line(o.name).Line(o.sku);
             }
             return t.ToString();
         }

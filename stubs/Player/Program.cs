@@ -115,11 +115,17 @@ public static class Commands {
         return true;
     }
 
+    // An object by name or path, else a tappable object by the label it shows.
     public static GameObject Find(string name) {
         GameObject found = GameObject.Find(name);
         if (found != null) return found;
-        return UnityEngine.Object.FindObjectsOfType(typeof(Transform)).Cast<Transform>()
-            .Select(t => t.gameObject).FirstOrDefault(g => g.name == name);
+        List<GameObject> all = UnityEngine.Object.FindObjectsOfType(typeof(Transform)).Cast<Transform>().Select(t => t.gameObject).ToList();
+        return all.FirstOrDefault(g => g.name == name) ?? all.FirstOrDefault(g => g.collider != null && Label(g) == name);
+    }
+
+    static string Label(GameObject go) {
+        SysFontText text = go.GetComponentInChildren<SysFontText>();
+        return text == null || string.IsNullOrEmpty(text.Text) ? null : text.Text.Replace("\n", " ").Trim();
     }
 
     static Camera CameraOf(GameObject go) {
@@ -140,7 +146,8 @@ public static class Commands {
             Camera cam = CameraOf(go);
             if (cam == null) continue;
             Vector3 p = cam.WorldToScreenPoint(c.bounds.center);
-            if (p.z > 0 && p.x >= 0 && p.y >= 0 && p.x <= Screen.width && p.y <= Screen.height) buttons.Add(go.name);
+            string label = Label(go);
+            if (p.z > 0 && p.x >= 0 && p.y >= 0 && p.x <= Screen.width && p.y <= Screen.height) buttons.Add(go.name + (label != null ? " (" + label + ")" : ""));
         }
         if (buttons.Count > 0) w.WriteLine("buttons: " + string.Join(", ", buttons));
         if (dialogs.Count > 0) w.WriteLine("dialogs: " + string.Join(", ", dialogs));

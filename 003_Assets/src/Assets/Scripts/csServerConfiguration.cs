@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class csServerConfiguration : MonoBehaviour {
+	void Start() {
+		csGame.theGame.StartMasterServer();
+	}
+}
