@@ -35,7 +35,7 @@ namespace GameServerStandIn {
     }
 
     public class Goods {
-        public int id, gold, ms, level, param;
+        public int id, gold, ms, param;
         public string name, sku = "";
     }
 
@@ -242,7 +242,7 @@ namespace GameServerStandIn {
             foreach (KeyValuePair<int, int> it in a.items) t.Record(it.Key, 0, it.Value, 0);
             if (w == -1) {
                 t.Scene(101);
-                foreach (Goods o in goods) t.Record(o.id, o.gold, o.level, 1, o.ms).Line(o.name).Line(o.name).Line(o.sku);
+                foreach (Goods o in goods) t.Record(o.id, o.gold, 0, 1, o.ms).Line(o.name).Line(o.name).Line(o.sku);
             }
             return t.ToString();
         }
