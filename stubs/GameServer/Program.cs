@@ -1,4 +1,4 @@
-// Stand-in for the game's own server: the console program. dotnet run -- [--port 17470]; typed lines: notify <text>, shutdown <seconds>, code <CODE> <gold>, quit.
+// Stand-in for the game's own server: the console program. dotnet run -- [--port 17470]; typed lines: notify <text>, shutdown <seconds>, code <CODE> <gold>, grant <RID> <gold> <MS> <gadgets>, quit.
 using System;
 using System.Threading;
 
@@ -18,6 +18,7 @@ namespace GameServerStandIn {
                     case "notify": server.Notify(w.Length > 1 ? w[1] : ""); break;
                     case "shutdown": server.Shutdown(int.Parse(w[1])); break;
                     case "code": string[] c = w[1].Split(' '); server.AddCode(c[0], int.Parse(c[1])); break;
+                    case "grant": int[] g = Array.ConvertAll(w[1].Split(' '), int.Parse); server.Grant(g[0], g[1], g[2], g[3]); break;
                     case "quit": server.Stop(); return;
                     }
                 } catch (Exception e) {

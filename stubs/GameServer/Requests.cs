@@ -132,7 +132,7 @@ namespace GameServerStandIn {
         }
 
         Account NewAccount(string udid, string name, string url) {
-            Account a = new Account { RID = ++nextRID, UUID = udid, Name = name, URL = url, Gold = 1000, MS = 20 };
+            Account a = new Account { RID = ++nextRID, UUID = udid, Name = accounts.Exists(o => o.Name == name) ? name + nextRID : name, URL = url, Gold = 1000, MS = 20 };
             a.Team = accounts.FindAll(o => o.Team == 0).Count > accounts.FindAll(o => o.Team == 1).Count ? 1 : 0;
             for (int u = 0; u < 5; u++) {
                 a.mechs[u] = new Mech { skills = DefaultSkills[u, 0] | DefaultSkills[u, 1] << 8 };
@@ -324,11 +324,19 @@ namespace GameServerStandIn {
             lock (gate) codes[code.ToUpperInvariant()] = gold;
         }
 
+        // An operator's grant to a player (as arena earnings would give); the game sees it in its next reply.
+        public void Grant(int RID, int gold, int ms, int gadget) {
+            lock (gate) {
+                Account a = Find(RID);
+                if (a != null) { a.Gold += gold; a.MS += ms; a.Gadget += gadget; }
+            }
+        }
+
         string Redeem(Account a, Dictionary<string, string> p) {
             string code = S(p, "RC").Trim().ToUpperInvariant();
-            if (!codes.TryGetValue(code, out int gold) || !a.redeemed.Add(code)) return R(11, -1).ToString();
+            if (!codes.TryGetValue(code, out int gold) || !a.redeemed.Add(code)) return R(11, -1).Scene(10).Line("Invalid or used code: " + code).ToString();
             a.Gold += gold;
-            return R(11, gold).Scene(9, a.Gold).ToString();
+            return R(11, gold).Scene(9, a.Gold).Scene(10).Line("Code " + code + ": +" + gold + " G").ToString();
         }
 
         // T=0 one area, 100 all areas, 1 owner change, 2 safe-return earnings, 4 unit damage (100 = destroyed), 101 army counts.

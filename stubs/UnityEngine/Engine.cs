@@ -261,6 +261,7 @@ namespace UnityEngine {
         public static void Step(float dt) {
             Time.Advance(dt);
             BeforeFrame?.Invoke();
+            foreach (KeyValuePair<Object, float> d in destroys.ToArray()) if (d.Value < Time.time) { destroys.Remove(d); DestroyNow(d.Key); } // destroyed in Awake at a load: no Start
             foreach (MonoBehaviour mb in Live())
                 if (!mb.started && !mb.destroyed) { mb.started = true; Call(mb, "Start", null); }
             fixedAccum += dt * Time.timeScale;
@@ -284,8 +285,7 @@ namespace UnityEngine {
             BeforeGUI?.Invoke();
             Each("OnGUI");
             Resume(w => w is WaitForEndOfFrame);
-            foreach (KeyValuePair<Object, float> d in destroys.ToArray())
-                if (d.Value <= Time.time) { destroys.Remove(d); DestroyNow(d.Key); }
+            for (int i = destroys.FindIndex(d => d.Value <= Time.time); i >= 0; i = destroys.FindIndex(d => d.Value <= Time.time)) { Object o = destroys[i].Key; destroys.RemoveAt(i); DestroyNow(o); }
             AfterFrame?.Invoke();
             if (pendingLevel != null) {
                 string level = pendingLevel;

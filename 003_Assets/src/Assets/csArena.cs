@@ -1242,7 +1242,7 @@ public class csArena : csSyncBase
 				{
 					infoReturn.Reset();
                     infoReturn.UsedStar = (int)100;
-					csGame.net.EnterRoom(0);
+					if (csGame.net != null) csGame.net.EnterRoom(0);
 					DeletePlayer(myUnit, false);
 				});
 			}
@@ -1320,7 +1320,7 @@ public class csArena : csSyncBase
 				} else {
 					infoReturn.UsedStar = 100;
 				}
-				csGame.theGame.RequestAreaUpdateDamage(myUnit.RID, (int)myUnit.unitTag, infoReturn.UsedStar, 0);
+				if (csGame.theGame) csGame.theGame.RequestAreaUpdateDamage(myUnit.RID, (int)myUnit.unitTag, infoReturn.UsedStar, 0);
 				DeletePlayer(myUnit, myUnit.IsAlive);
 			});
 		}

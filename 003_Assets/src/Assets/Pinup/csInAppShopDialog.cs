@@ -20,6 +20,7 @@ public class csInAppShopDialog : csDialog {
 			}
 			int k = (info.group == csItemHelper.Group.SkinTexture) ? 5 + info.id % 5 : (int)info.group;
 			GameObject go = (GameObject)Instantiate(pfLine);
+			go.SetActive(true);
 			go.transform.parent = view.document;
 			go.transform.localScale = pfLine.transform.localScale;
 			go.transform.localPosition = pfLine.transform.localPosition + Vector3.down * fLineHeight * nLines[k]++;
