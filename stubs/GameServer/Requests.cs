@@ -67,7 +67,7 @@ namespace GameServerStandIn {
             for (int j = 0; j < 5; j++)
                 for (int i = 1; i <= 7; i++)
                     areas.Add(new Area { id = j * 10 + i, team = i < 4 ? 0 : i > 4 ? 1 : -1, defLevel = Math.Abs(4 - i) + 1,
-                        level = 5 - Math.Abs(4 - i), unitLevel = j + 1, scene = "Arena0" + (j * 10 + i) % 3 });
+                        level = 5 - Math.Abs(4 - i), unitLevel = j + 1, scene = "Arena00" });
             int[] ms = { 10, 55, 275, 600 };
             for (int i = 0; i < 4; i++) goods.Add(new Goods { id = 1000 + i, name = ms[i] + " MS", sku = "ms" + ms[i] });
             goods.Add(new Goods { id = 1004, name = "No Ads", sku = "noads" });

@@ -8,7 +8,7 @@ namespace UnityEngine {
     public class AndroidJavaObject : IDisposable {
         internal readonly string className;
         public AndroidJavaObject(string className, params object[] args) { this.className = className; }
-        public void Call(string methodName, params object[] args) { AndroidActivity.Answer(methodName, args); }
+        public void Call(string methodName, params object[] args) { Debug.Log("activity " + methodName + "(" + string.Join(", ", args) + ")"); AndroidActivity.Answer(methodName, args); }
         public T Call<T>(string methodName, params object[] args) { return As<T>(AndroidActivity.Answer(methodName, args), methodName); }
         public void CallStatic(string methodName, params object[] args) { AndroidActivity.Answer(methodName, args); }
         public T CallStatic<T>(string methodName, params object[] args) { return As<T>(AndroidActivity.Answer(methodName, args), methodName); }

@@ -261,7 +261,6 @@ namespace UnityEngine {
         public static void Step(float dt) {
             Time.Advance(dt);
             BeforeFrame?.Invoke();
-            foreach (KeyValuePair<Object, float> d in destroys.ToArray()) if (d.Value < Time.time) { destroys.Remove(d); DestroyNow(d.Key); } // destroyed in Awake at a load: no Start
             foreach (MonoBehaviour mb in Live())
                 if (!mb.started && !mb.destroyed) { mb.started = true; Call(mb, "Start", null); }
             fixedAccum += dt * Time.timeScale;
@@ -285,13 +284,21 @@ namespace UnityEngine {
             BeforeGUI?.Invoke();
             Each("OnGUI");
             Resume(w => w is WaitForEndOfFrame);
-            for (int i = destroys.FindIndex(d => d.Value <= Time.time); i >= 0; i = destroys.FindIndex(d => d.Value <= Time.time)) { Object o = destroys[i].Key; destroys.RemoveAt(i); DestroyNow(o); }
+            FlushDestroys();
             AfterFrame?.Invoke();
             if (pendingLevel != null) {
                 string level = pendingLevel;
                 pendingLevel = null;
                 LoadLevelNow(level);
                 if (pendingOp != null) { pendingOp.done = true; pendingOp = null; }
+            }
+        }
+
+        static void FlushDestroys() {
+            for (int i = destroys.FindIndex(d => d.Value <= Time.time); i >= 0; i = destroys.FindIndex(d => d.Value <= Time.time)) {
+                Object o = destroys[i].Key;
+                destroys.RemoveAt(i);
+                DestroyNow(o);
             }
         }
 
@@ -321,6 +328,7 @@ namespace UnityEngine {
             Time.LevelLoaded();
             List<GameObject> roots = Loader.LoadFile(Path.Combine(root, "stubs", "Scenes", name + ".json"), false);
             foreach (GameObject r in roots) AddTree(r);
+            FlushDestroys();
             Broadcast("OnLevelWasLoaded", loadedLevel);
         }
 

@@ -1,0 +1,19 @@
+using Xunit;
+
+public class GamepadTests {
+	// Job 18: at LogIn, down moves the focus to the guest button, down again to the Google one, and the A button
+	// clicks it (the activity answers with no account); up goes back to the guest button, and A logs in.
+	[Fact]
+	public void FocusMovesAndAClicks() {
+		using (PlayerProcess p = new PlayerProcess()) {
+			string o = p.Run("wait 8; tap 동의; wait 2; tap 동의; wait 8; axis Vertical -1; wait 0.2; axis Vertical 0; wait 0.2; "
+				+ "axis Vertical -1; wait 0.2; axis Vertical 0; wait 0.2; key JoystickButton0; wait 3; show; "
+				+ "axis Vertical 1; wait 0.2; axis Vertical 0; wait 0.2; key JoystickButton0; wait 8; touch 400 240; wait 8; show", "--platform", "Android");
+			string[] shows = o.Split("> show");
+			Assert.DoesNotContain("exception:", o);
+			Assert.Contains("log: activity GooglePlusSignIn()", shows[0]);
+			Assert.Contains("scene: LogIn", shows[1]);
+			Assert.Contains("scene: CommandCenter", shows[2]);
+		}
+	}
+}
