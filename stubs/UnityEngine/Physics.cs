@@ -374,7 +374,7 @@ namespace UnityEngine {
                     Rigidbody ra = bodies[i], rb = bodies[j];
                     if (ra == rb) continue;
                     bool trigger = a.isTrigger || b.isTrigger;
-                    if (!trigger && (ra == null || ra.isKinematic) && (rb == null || rb.isKinematic)) continue;
+                    if (ra == null && rb == null || !trigger && (ra == null || ra.isKinematic) && (rb == null || rb.isKinematic)) continue;
                     if (!Touch(a, boxes[i], b, boxes[j])) continue;
                     now[a.GetInstanceID() < b.GetInstanceID() ? (a, b) : (b, a)] = trigger;
                 }
