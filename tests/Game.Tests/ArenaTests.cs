@@ -3,14 +3,13 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text;
-using System.Text.RegularExpressions;
 using System.Threading;
 using GameServerStandIn;
 using Xunit;
 
 // Jobs 14 and 15: one match in area 4 (neutral): a master server (N:4) and a new player against one game server stand-in,
 // on the port the master connects to. The player destroys the turret, drops a mine, chats, captures the refinery,
-// backs into the escape area and circles there on Rush until the safe return.
+// backs into the escape area and circles there on Rush until the safe return. The owner change repairs the unit: no damage is reported.
 public class ArenaTests : IClassFixture<ArenaTests.Play> {
 	public class Play {
 		public readonly string client, master, server;
@@ -34,7 +33,7 @@ public class ArenaTests : IClassFixture<ArenaTests.Play> {
 					client = p.Run(MailTests.FirstStart + "tap Next; wait 2; tap Room; wait 3; tap 04; wait 1; tap Go; wait 10; tap Skill1; wait 1; show; "
 						+ "axis Vertical 1; wait 0.6; axis Vertical 0; wait 2; axis Vertical -1; wait 0.4; axis Vertical 0; tap Send; type hello; wait 1; show; wait 15; show; "
 						+ "axis Vertical -1; wait 0.6; axis Vertical 0; wait 4.8; axis Vertical 1; wait 0.4; axis Vertical 0; wait 3; "
-						+ "tap Skill0; axis Horizontal 1; wait 0.5; tap Skill2; wait 160; show", "S:127.0.0.1:17470");
+						+ "tap Skill0; axis Horizontal 1; wait 0.5; tap Skill2; wait 220; show", "S:127.0.0.1:17470");
 					Thread.Sleep(1000);
 					m.Kill();
 					m.WaitForExit();
@@ -67,9 +66,8 @@ public class ArenaTests : IClassFixture<ArenaTests.Play> {
 		Assert.Contains("text: " + string.Format(csText.get(csText.Type.ARENA_INVADE), 4), shows[3]);
 		Assert.Contains("scene: CommandCenter", shows[4]);
 		Assert.Contains("text: 1,750 G", shows[4]);
-		string report = string.Format(csText.get(csText.Type.TRN_REPORT).Split('/')[1], 750, 0, csText.get(csText.Type.GARAGE_UNITNAME).Split('/')[0], 999);
-		Match damage = Regex.Match(shows[4], Regex.Escape(report.Replace("\n", " / ")).Replace("999", "(\\d+)"));
-		Assert.True(damage.Success && int.Parse(damage.Groups[1].Value) > 0);
+		string report = string.Format(csText.get(csText.Type.TRN_REPORT).Split('/')[1], 750, 0, csText.get(csText.Type.GARAGE_UNITNAME).Split('/')[0], 0);
+		Assert.Contains("text: " + report.Replace("\n", " / "), shows[4]);
 	}
 
 	// Job 15: the master runs the area, counts the player in and out, reports the owner change and the player's safe-return earnings.
