@@ -312,7 +312,10 @@ namespace UnityEngine {
 
         internal static AsyncOperation RequestLevel(string name) {
             if (scenes.Count == 0) LoadBuildSettings();
-            if (name == null || !scenes.Contains(name)) { Debug.LogError("Level '" + name + "' couldn't be loaded."); return new AsyncOperation { done = true }; }
+            if (name == null || !scenes.Contains(name) || !File.Exists(Path.Combine(root, "stubs", "Scenes", name + ".json"))) {
+                Debug.LogError("Level '" + name + "' couldn't be loaded: it is not in the build settings or has no scene setup.");
+                return new AsyncOperation { done = true };
+            }
             pendingLevel = name;
             return pendingOp = new AsyncOperation();
         }
