@@ -21,11 +21,8 @@ public class ArenaTests : IClassFixture<ArenaTests.Play> {
 			TextWriter console = Console.Out;
 			Console.SetOut(TextWriter.Synchronized(log));
 			using (PlayerProcess p = new PlayerProcess()) {
-				ProcessStartInfo info = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
-				foreach (string a in new[] { Path.Combine(AppContext.BaseDirectory, "Player.dll"), "--fast", "--data", Path.Combine(p.data, "master"), "--platform", "WindowsPlayer", "N:4" })
-					info.ArgumentList.Add(a);
 				StringBuilder sb = new StringBuilder();
-				using (Process m = Process.Start(info)) {
+				using (Process m = p.Start("--data", Path.Combine(p.data, "master"), "--platform", "WindowsPlayer", "N:4")) {
 					m.OutputDataReceived += (s, e) => { lock (sb) sb.AppendLine(e.Data); };
 					m.BeginOutputReadLine();
 					m.StandardInput.Write(string.Concat(Enumerable.Repeat("wait 5\nshow\n", 400)));

@@ -1,7 +1,4 @@
-using System;
 using System.Diagnostics;
-using System.IO;
-using System.Text;
 using Xunit;
 
 public class NoticeTests {
@@ -11,18 +8,15 @@ public class NoticeTests {
 	public void NotificationCountdownAndLostConnection() {
 		using (PlayerProcess p = new PlayerProcess()) {
 			p.Run(MailTests.FirstStart);
-			ProcessStartInfo info = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
-			foreach (string a in new[] { Path.Combine(AppContext.BaseDirectory, "Player.dll"), "--fast", "--data", p.data, "S:127.0.0.1:" + p.port })
-				info.ArgumentList.Add(a);
-			using (Process game = Process.Start(info)) {
+			using (Process game = p.Start()) {
 				try {
-					Step(game, "wait 7\ntap Guest\nwait 8");
+					PlayerProcess.Step(game, "wait 7\ntap Guest\nwait 8");
 					p.server.Notify("Maintenance soon");
-					string notified = Step(game, "wait 1\nshow");
+					string notified = PlayerProcess.Step(game, "wait 1\nshow");
 					p.server.Shutdown(60);
-					string countdown = Step(game, "wait 2\nshow");
+					string countdown = PlayerProcess.Step(game, "wait 2\nshow");
 					p.server.Stop();
-					string lost = Step(game, "wait 5\nshow");
+					string lost = PlayerProcess.Step(game, "wait 5\nshow");
 					Assert.Contains("scene: CommandCenter", notified);
 					Assert.Contains("text: Maintenance soon", notified);
 					Assert.Contains("text: " + csText.get(csText.Type.EXIT_GAME) + " / 5", countdown);
@@ -33,15 +27,5 @@ public class NoticeTests {
 				}
 			}
 		}
-	}
-
-	// Types the commands and returns what the Player printed until it took them all.
-	static string Step(Process game, string commands) {
-		game.StandardInput.Write(commands + "\n#\n");
-		game.StandardInput.Flush();
-		StringBuilder sb = new StringBuilder();
-		for (string line; (line = game.StandardOutput.ReadLine()) != null && line != "> #"; )
-			sb.Append(line).Append('\n');
-		return sb.ToString();
 	}
 }

@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -41,6 +42,29 @@ public class StartTests {
 			Assert.Contains("dialogs: pfMCDialog_Options(Clone)", shows[2]);
 			Assert.Contains("Quality (" + csText.get(csText.Type.OPT_GRAPHICS).Split('\b')[0] + " : ", shows[2]);
 			Assert.Contains("Guest (", shows[3]);
+		}
+	}
+
+	// Jobs 3 and 4: with the server down the guest log-in shows the network-fail dialog; once it is up, OK retries:
+	// the story, a tap, and the command center with the player's info from the server.
+	[Fact]
+	public void GuestLogInRetriesOnceTheServerIsUp() {
+		using (PlayerProcess p = new PlayerProcess()) {
+			p.server.Stop();
+			using (Process game = p.Start()) {
+				try {
+					string failed = PlayerProcess.Step(game, "wait 8; tap 동의; wait 2; tap 동의; wait 8; tap Guest; wait 6; show");
+					p.server.Start(p.port);
+					string o = PlayerProcess.Step(game, "tap " + csText.get(csText.Type.OK) + "; wait 8; touch 400 240; wait 8; show");
+					Assert.Contains("text: " + csText.get(csText.Type.DLG_NETWORKFAIL), failed);
+					Assert.Contains("scene: CommandCenter", o);
+					Assert.Contains("text: GUEST", o);
+					Assert.Contains("text: 1,000 G", o);
+					Assert.DoesNotContain("exception:", failed + o);
+				} finally {
+					game.Kill();
+				}
+			}
 		}
 	}
 }

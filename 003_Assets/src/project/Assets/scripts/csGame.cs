@@ -1207,12 +1207,10 @@ public class csGame : csGameHelper {
 				if( net == null ) {
 					preferServer = -1;
 					StoreUserData();
-					if( resultConnection != null ) {
-						MainJob.Clear();
-						MainJob.Enqueue( JOB.IDLE_1SEC );
-						MainJob.Enqueue( JOB.CONNECT_FAIL );
-						return;
-					}
+					MainJob.Clear();
+					MainJob.Enqueue( JOB.IDLE_1SEC );
+					MainJob.Enqueue( JOB.CONNECT_FAIL );
+					return;
 				}
 				MainJob.Enqueue( JOB.RELOGIN );
 			}
