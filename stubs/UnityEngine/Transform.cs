@@ -69,8 +69,10 @@ namespace UnityEngine {
         public Transform parent {
             get { return parentTr; }
             set {
-                Vector3 p = position; Quaternion r = rotation;
+                Vector3 p = position, s = lossyScale; Quaternion r = rotation;
                 SetParentRaw(value);
+                Vector3 ps = value == null ? Vector3.one : value.lossyScale;
+                localScale = new Vector3(ps.x != 0 ? s.x / ps.x : s.x, ps.y != 0 ? s.y / ps.y : s.y, ps.z != 0 ? s.z / ps.z : s.z);
                 position = p; rotation = r;
             }
         }
