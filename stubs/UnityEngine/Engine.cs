@@ -61,7 +61,7 @@ namespace UnityEngine {
             scenes.Clear();
             string file = Path.Combine(root, "stubs", "Scenes", "scenes.txt");
             if (File.Exists(file))
-                foreach (string line in File.ReadAllLines(file)) if (line.Trim().Length > 0) scenes.Add(line.Trim());
+                foreach (string line in File.ReadAllLines(file)) if (line.Trim().Length > 0 && !line.StartsWith("#")) scenes.Add(line.Trim());
         }
 
         internal static List<GameObject> SceneObjects() { return new List<GameObject>(scene); }
