@@ -55,7 +55,6 @@ namespace UnityEngine {
                 case "SnsLogout": case "LOGOUT": Send("SNSLogOut", "0"); break;
                 case "SnsGoodbye": Send("SNSGoodBye", "0"); break;
                 case "MakeMoney": Send("GoogleInAppResult", "\b-1\b"); break;
-                case "OpenWebWindow": Engine.openedUrls.Add((string)args[0]); break;
             }
             return null;
         }

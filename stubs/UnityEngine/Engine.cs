@@ -13,7 +13,7 @@ namespace UnityEngine {
         class Pending { public MonoBehaviour mb; public string method; public float due, repeat; }
         static readonly List<Pending> invokes = new List<Pending>();
         static readonly List<KeyValuePair<Object, float>> destroys = new List<KeyValuePair<Object, float>>();
-        static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
+        static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         static string pendingLevel;
         static AsyncOperation pendingOp;
         static float fixedAccum;
@@ -29,7 +29,6 @@ namespace UnityEngine {
         public static string loadedLevelName = "";
         public static int loadedLevel = -1;
         public static bool quitRequested;
-        public static List<string> openedUrls = new List<string>();
         public static TextWriter log = Console.Error;
         public static int errorCount;
 
@@ -52,7 +51,7 @@ namespace UnityEngine {
         public static void Reset() {
             foreach (GameObject go in scene.ToArray()) if (go.transform.parent == null) DestroyNow(go);
             scene.Clear(); coroutines.Clear(); invokes.Clear(); destroys.Clear();
-            pendingLevel = null; pendingOp = null; quitRequested = false; openedUrls.Clear();
+            pendingLevel = null; pendingOp = null; quitRequested = false;
             Time.Reset();
             SceneCleared?.Invoke();
         }
@@ -141,29 +140,31 @@ namespace UnityEngine {
 
         // --- script messages, called by name on any access level, as Unity does ---
         static MethodInfo Method(Type type, string name) {
-            string key = type.FullName + ":" + name;
             lock (methods) {
-                if (methods.TryGetValue(key, out MethodInfo found)) return found;
+                if (methods.TryGetValue((type, name), out MethodInfo found)) return found;
                 for (Type t = type; t != null && found == null; t = t.BaseType)
                     foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                         if (m.Name == name && m.GetParameters().Length <= 1) { found = m; if (m.GetParameters().Length == 0) break; }
-                methods[key] = found;
+                methods[(type, name)] = found;
                 return found;
             }
         }
 
-        public static bool HasMethod(Component c, string name) { return Method(c.GetType(), name) != null; }
-
+        // Calls a script message when the script has it; a message that returns IEnumerator runs as a coroutine.
         internal static bool Call(Component c, string name, object arg) {
             MethodInfo m = Method(c.GetType(), name);
             if (m == null) return false;
-            Run(c, m, arg);
+            if (Invoke(c, m, arg) is IEnumerator e && c is MonoBehaviour mb) StartCoroutine(mb, e);
             return true;
         }
 
         internal static object Invoke(Component c, string name, object arg) {
             MethodInfo m = Method(c.GetType(), name);
             if (m == null) { Debug.LogError("Method " + name + " not found on " + c.GetType().Name); return null; }
+            return Invoke(c, m, arg);
+        }
+
+        static object Invoke(Component c, MethodInfo m, object arg) {
             ParameterInfo[] ps = m.GetParameters();
             try {
                 return m.Invoke(m.IsStatic ? null : c, ps.Length == 0 ? null : new[] { Convert(arg, ps[0].ParameterType) });
@@ -176,11 +177,6 @@ namespace UnityEngine {
         static object Convert(object arg, Type to) {
             if (arg == null || to.IsInstanceOfType(arg)) return arg;
             try { return System.Convert.ChangeType(arg, to); } catch { return arg; }
-        }
-
-        static void Run(Component c, MethodInfo m, object arg) {
-            object r = Invoke(c, m.Name, arg);
-            if (r is IEnumerator e && c is MonoBehaviour mb) StartCoroutine(mb, e);
         }
 
         // Calls a message on every live script of the scene.
@@ -266,10 +262,8 @@ namespace UnityEngine {
             fixedAccum += dt * Time.timeScale;
             while (fixedAccum >= Time.fixedDeltaTime && Time.timeScale > 0f) {
                 fixedAccum -= Time.fixedDeltaTime;
-                Time.inFixed = true;
                 Each("FixedUpdate");
                 FixedStep?.Invoke();
-                Time.inFixed = false;
                 Resume(w => w is WaitForFixedUpdate);
             }
             Each("Update");
@@ -300,11 +294,6 @@ namespace UnityEngine {
                 destroys.RemoveAt(i);
                 DestroyNow(o);
             }
-        }
-
-        // Runs frames of the given step for the given game time.
-        public static void Run(float seconds, float step = 1f / 30f) {
-            for (float t = 0; t < seconds - 1e-4f && !quitRequested; t += step) Step(step);
         }
 
         // --- scenes ---
@@ -354,7 +343,6 @@ namespace UnityEngine {
         public static float fixedDeltaTime = 0.02f, timeScale = 1f, maximumDeltaTime = 0.3333f;
         public static int frameCount;
         static float levelStart, frameDelta;
-        internal static bool inFixed;
         public static float unscaledDeltaTime { get { return frameDelta; } }
         internal static void Reset() {
             time = deltaTime = unscaledTime = realtimeSinceStartup = timeSinceLevelLoad = fixedTime = levelStart = frameDelta = 0f;
@@ -396,7 +384,7 @@ namespace UnityEngine {
         public static AsyncOperation LoadLevelAsync(int index) { return Engine.RequestLevel(Engine.SceneName(index)); }
         public static AsyncOperation LoadLevelAsync(string name) { return Engine.RequestLevel(name); }
         public static void Quit() { Engine.Quit(); }
-        public static void OpenURL(string url) { Engine.openedUrls.Add(url); Debug.Log("OpenURL " + url); }
+        public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
         // Nothing is rendered: the screenshot is an empty file.
         public static void CaptureScreenshot(string filename) {
             File.WriteAllBytes(Path.IsPathRooted(filename) ? filename : Path.Combine(persistentDataPath, filename), new byte[0]);
