@@ -6,7 +6,7 @@ public class AndroidTests {
 	[Fact]
 	public void ActivityAnswersAsADeviceWithNoAccountPaymentOrAds() {
 		using (PlayerProcess p = new PlayerProcess()) {
-			string o = p.Run("wait 8; tap 동의; wait 2; tap 동의; wait 8; tap GooglePlus; wait 3; show; "
+			string o = p.Run(PlayerProcess.AcceptTerms + "tap GooglePlus; wait 3; show; "
 				+ "tap Guest; wait 8; touch 400 240; wait 8; tap No; wait 2; tap Close; wait 2; tap ShopMS; wait 2; tap Buy; wait 3; show; "
 				+ "tap Tab1; wait 1; tap Buy; wait 2; show; tap Close; wait 1; tap BBS; wait 1", "--platform", "Android");
 			string[] shows = o.Split("> show");

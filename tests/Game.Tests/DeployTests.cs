@@ -7,7 +7,7 @@ public class DeployTests {
 	[Fact]
 	public void PickAnAreaAndDeploy() {
 		using (PlayerProcess p = new PlayerProcess()) {
-			string o = p.Run(MailTests.FirstStart + Transport + "tap 07; wait 1; tap Go; wait 1; show; tap 03; wait 1; tap Go; wait 5; show");
+			string o = p.Run(PlayerProcess.FirstStart + Transport + "tap 07; wait 1; tap Go; wait 1; show; tap 03; wait 1; tap Go; wait 5; show");
 			string[] shows = o.Split("> show");
 			Assert.DoesNotContain("exception:", o);
 			Assert.Contains("text: " + Line(csText.Type.AREA_NOT_ACCESSIBLE), shows[1]);
@@ -21,7 +21,7 @@ public class DeployTests {
 	public void RefusedEntryStaysInTheCommandCenter() {
 		using (PlayerProcess p = new PlayerProcess()) {
 			p.server.Shutdown(600);
-			string o = p.Run(MailTests.FirstStart + Transport + "tap Go; wait 2; show");
+			string o = p.Run(PlayerProcess.FirstStart + Transport + "tap Go; wait 2; show");
 			Assert.DoesNotContain("exception:", o);
 			Assert.Contains("scene: CommandCenter", o);
 			Assert.Contains("text: " + Line(csText.Type.INT_LIMIT_SERVER), o);

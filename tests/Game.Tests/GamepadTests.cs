@@ -6,7 +6,7 @@ public class GamepadTests {
 	[Fact]
 	public void FocusMovesAndAClicks() {
 		using (PlayerProcess p = new PlayerProcess()) {
-			string o = p.Run("wait 8; tap 동의; wait 2; tap 동의; wait 8; axis Vertical -1; wait 0.2; axis Vertical 0; wait 0.2; "
+			string o = p.Run(PlayerProcess.AcceptTerms + "axis Vertical -1; wait 0.2; axis Vertical 0; wait 0.2; "
 				+ "axis Vertical -1; wait 0.2; axis Vertical 0; wait 0.2; key JoystickButton0; wait 3; show; "
 				+ "axis Vertical 1; wait 0.2; axis Vertical 0; wait 0.2; key JoystickButton0; wait 8; touch 400 240; wait 8; show", "--platform", "Android");
 			string[] shows = o.Split("> show");

@@ -7,7 +7,7 @@ public class GarageTests {
 	[Fact]
 	public void ResearchRepairAndInstallASkill() {
 		using (PlayerProcess p = new PlayerProcess()) {
-			p.Run(MailTests.FirstStart);
+			p.Run(PlayerProcess.FirstStart);
 			p.server.Grant(1001, 0, 0, 15);
 			string o = p.Run("wait 7; tap Guest; wait 8; tap Prev; wait 2; tap Room; wait 2; tap UnitNext; wait 1; tap CommandCenter/Garage/Skill2/Research; wait 1; "
 				+ "tap Request; wait 2; tap Request; wait 2; show; tap Yes; wait 2; show; tap Complete; wait 1; tap 확인; wait 1; show; "

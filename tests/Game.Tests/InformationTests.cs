@@ -5,7 +5,7 @@ public class InformationTests {
 	[Fact]
 	public void QuestionsCombatRecordAndRanking() {
 		using (PlayerProcess p = new PlayerProcess()) {
-			string o = p.Run(MailTests.FirstStart + "tap QueryNext; wait 1; tap QueryNext; wait 1; show; tap QueryNext; wait 2; show");
+			string o = p.Run(PlayerProcess.FirstStart + "tap QueryNext; wait 1; tap QueryNext; wait 1; show; tap QueryNext; wait 2; show");
 			string[] shows = o.Split("> show"), queries = csText.get(csText.Type.QUERY_INT).Split('/');
 			Assert.DoesNotContain("exception:", o);
 			Assert.Contains("text: " + queries[2], shows[1]);
@@ -18,7 +18,7 @@ public class InformationTests {
 	[Fact]
 	public void SellTenGadgets() {
 		using (PlayerProcess p = new PlayerProcess()) {
-			p.Run(MailTests.FirstStart);
+			p.Run(PlayerProcess.FirstStart);
 			p.server.Grant(1001, 0, 0, 10);
 			string o = p.Run("wait 7; tap Guest; wait 8; tap QueryPrev; wait 1; tap QueryPrev; wait 1; show; tap Yes; wait 3; show");
 			string[] shows = o.Split("> show");
@@ -32,7 +32,7 @@ public class InformationTests {
 	[Fact]
 	public void ChangeTeam() {
 		using (PlayerProcess p = new PlayerProcess()) {
-			string o = p.Run(MailTests.FirstStart + "tap QueryPrev; wait 1; tap Yes; wait 3; show");
+			string o = p.Run(PlayerProcess.FirstStart + "tap QueryPrev; wait 1; tap Yes; wait 3; show");
 			Assert.DoesNotContain("exception:", o);
 			Assert.Contains("text: 0 G", o.Split("> show")[1].Split('\n'));
 		}
@@ -42,7 +42,7 @@ public class InformationTests {
 	[Fact]
 	public void RankView() {
 		using (PlayerProcess p = new PlayerProcess()) {
-			string o = p.Run(MailTests.FirstStart + "tap Rank; wait 3; show");
+			string o = p.Run(PlayerProcess.FirstStart + "tap Rank; wait 3; show");
 			Assert.DoesNotContain("exception:", o);
 			Assert.Contains("text: " + csText.get(csText.Type.RANK_TITLE), o);
 			Assert.Contains("(#1001)GUEST", o);
@@ -53,7 +53,7 @@ public class InformationTests {
 	[Fact]
 	public void TeamYell() {
 		using (PlayerProcess p = new PlayerProcess()) {
-			string o = p.Run(MailTests.FirstStart + "tap Yell; wait 1; tap Input; type Attack at dawn; wait 1; tap Send; wait 3; show");
+			string o = p.Run(PlayerProcess.FirstStart + "tap Yell; wait 1; tap Input; type Attack at dawn; wait 1; tap Send; wait 3; show");
 			Assert.DoesNotContain("exception:", o);
 			Assert.Contains("text: " + string.Format(csText.get(csText.Type.NEWS_FREE), "76", "1001", "GUEST", "Attack at dawn"), o);
 			Assert.Contains("text: 900 G", o);

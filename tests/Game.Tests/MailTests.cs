@@ -2,14 +2,11 @@ using System.IO;
 using Xunit;
 
 public class MailTests {
-	// A first start up to the command center, the tutorial declined.
-	public const string FirstStart = "wait 8; tap 동의; wait 2; tap 동의; wait 8; tap Guest; wait 8; touch 400 240; wait 8; tap No; wait 2; tap Close; wait 2; ";
-
 	// Job 8: the inbox lists the welcome mail; its 500 G reward is claimed, then the mail is deleted.
 	[Fact]
 	public void ClaimRewardAndDelete() {
 		using (PlayerProcess p = new PlayerProcess()) {
-			string o = p.Run(FirstStart + "tap Mail; wait 3; show; tap Proceed; wait 1; tap 확인; wait 3; tap Delete; wait 1; tap 확인; wait 3; show; tap Close; wait 1; show");
+			string o = p.Run(PlayerProcess.FirstStart + "tap Mail; wait 3; show; tap Proceed; wait 1; tap 확인; wait 3; tap Delete; wait 1; tap 확인; wait 3; show; tap Close; wait 1; show");
 			string[] shows = o.Split("> show");
 			Assert.DoesNotContain("exception:", o);
 			Assert.Contains("text: Welcome, commander! A gift of 500 G.", shows[1]);
@@ -24,8 +21,8 @@ public class MailTests {
 		using (PlayerProcess p = new PlayerProcess()) {
 			string dataB = p.data + "B";
 			try {
-				p.Run(FirstStart);
-				string b = p.Run(FirstStart + "tap Mail; wait 3; tap Write; wait 1; tap Receiver; type 1001; wait 1; tap Message; type Hello A; wait 1; tap Send; wait 3; show", "--data", dataB);
+				p.Run(PlayerProcess.FirstStart);
+				string b = p.Run(PlayerProcess.FirstStart + "tap Mail; wait 3; tap Write; wait 1; tap Receiver; type 1001; wait 1; tap Message; type Hello A; wait 1; tap Send; wait 3; show", "--data", dataB);
 				string a = p.Run("wait 7; tap Guest; wait 8; tap Mail; wait 3; show; tap Reply; wait 1; tap Message; type Hello B; wait 1; tap Send; wait 3; show");
 				string[] shows = a.Split("> show");
 				Assert.DoesNotContain("exception:", b + a);
@@ -43,7 +40,7 @@ public class MailTests {
 	[Fact]
 	public void SendingNeedsAKnownReceiver() {
 		using (PlayerProcess p = new PlayerProcess()) {
-			string o = p.Run(FirstStart + "tap Mail; wait 3; tap Write; wait 1; tap Message; type Hello; wait 1; tap Send; wait 3; show; "
+			string o = p.Run(PlayerProcess.FirstStart + "tap Mail; wait 3; tap Write; wait 1; tap Message; type Hello; wait 1; tap Send; wait 3; show; "
 				+ "tap Receiver; type 9999; wait 1; tap Send; wait 3; show");
 			string[] shows = o.Split("> show");
 			string failed = "text: " + csText.get(csText.Type.MAIL_SEND_FAILED);

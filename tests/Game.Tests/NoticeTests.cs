@@ -7,7 +7,7 @@ public class NoticeTests {
 	[Fact]
 	public void NotificationCountdownAndLostConnection() {
 		using (PlayerProcess p = new PlayerProcess()) {
-			p.Run(MailTests.FirstStart);
+			p.Run(PlayerProcess.FirstStart);
 			using (Process game = p.Start()) {
 				try {
 					PlayerProcess.Step(game, "wait 7\ntap Guest\nwait 8");

@@ -9,7 +9,7 @@ public class OptionsTests {
 	[Fact]
 	public void NameRedeemCreditTutorialAndUnsubscribe() {
 		using (PlayerProcess p = new PlayerProcess()) {
-			string o = p.Run(MailTests.FirstStart + "tap Options; wait 1; tap TabAccount; wait 1; tap NameInput; type Kim; wait 2; "
+			string o = p.Run(PlayerProcess.FirstStart + "tap Options; wait 1; tap TabAccount; wait 1; tap NameInput; type Kim; wait 2; "
 				+ "tap TabGeneral; wait 1; tap RedeemCode; type NOPE; wait 2; show; tap RedeemCode; type welcome; wait 2; show; tap TabCredit; wait 1; show; "
 				+ "tap TabGeneral; wait 1; tap StartTutorial; wait 2; show; tap No; wait 1; tap Close; wait 1; "
 				+ "tap Options; wait 1; tap TabAccount; wait 1; tap Unsubscribe; wait 1; tap 확인; wait 3; show");

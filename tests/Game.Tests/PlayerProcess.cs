@@ -6,6 +6,11 @@ using GameServerStandIn;
 
 // Runs the Player as a user does: a process with arguments and typed commands, against a game server stand-in.
 public sealed class PlayerProcess : IDisposable {
+	// A first start: the terms accepted twice, at LogIn.
+	public const string AcceptTerms = "wait 8; tap 동의; wait 2; tap 동의; wait 8; ";
+	// A first start up to the command center: the guest log-in, the story, the tutorial declined.
+	public const string FirstStart = AcceptTerms + "tap Guest; wait 8; touch 400 240; wait 8; tap No; wait 2; tap Close; wait 2; ";
+
 	public readonly GameServer server = new GameServer();
 	public readonly int port;
 	public readonly string data = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));

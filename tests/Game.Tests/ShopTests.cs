@@ -7,7 +7,7 @@ public class ShopTests {
 	[Fact]
 	public void BuyWithMSAndGoldAndRunShort() {
 		using (PlayerProcess p = new PlayerProcess()) {
-			string o = p.Run(MailTests.FirstStart + "tap ShopGold; wait 1; tap Buy; wait 2; show; tap 구매; wait 2; show; "
+			string o = p.Run(PlayerProcess.FirstStart + "tap ShopGold; wait 1; tap Buy; wait 2; show; tap 구매; wait 2; show; "
 				+ "tap Tab4; wait 1; tap Buy; wait 2; show; tap Tab3; wait 1; tap Buy; wait 2; show; tap 구매; wait 1; show");
 			string[] shows = o.Split("> show");
 			Assert.DoesNotContain("exception:", o);

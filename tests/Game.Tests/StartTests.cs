@@ -23,7 +23,7 @@ public class StartTests {
 	[Fact]
 	public void ReturningStartAndCrashNotice() {
 		using (PlayerProcess p = new PlayerProcess()) {
-			p.Run("wait 8; tap 동의; wait 2; tap 동의; wait 8");
+			p.Run(PlayerProcess.AcceptTerms);
 			string o = p.Run("wait 8; show");
 			Assert.Contains("scene: LogIn", o);
 			Assert.Contains("Guest (", o);
@@ -53,7 +53,7 @@ public class StartTests {
 			p.server.Stop();
 			using (Process game = p.Start()) {
 				try {
-					string failed = PlayerProcess.Step(game, "wait 8; tap 동의; wait 2; tap 동의; wait 8; tap Guest; wait 6; show");
+					string failed = PlayerProcess.Step(game, PlayerProcess.AcceptTerms + "tap Guest; wait 6; show");
 					p.server.Start(p.port);
 					string o = PlayerProcess.Step(game, "tap " + csText.get(csText.Type.OK) + "; wait 8; touch 400 240; wait 8; show");
 					Assert.Contains("text: " + csText.get(csText.Type.DLG_NETWORKFAIL), failed);

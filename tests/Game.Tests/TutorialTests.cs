@@ -6,7 +6,7 @@ public class TutorialTests {
 	[Fact]
 	public void StepsGateTheCommandCenterButtons() {
 		using (PlayerProcess p = new PlayerProcess()) {
-			string o = p.Run("wait 8; tap 동의; wait 2; tap 동의; wait 8; tap Guest; wait 8; touch 400 240; wait 8; show; "
+			string o = p.Run(PlayerProcess.AcceptTerms + "tap Guest; wait 8; touch 400 240; wait 8; show; "
 				+ "tap Yes; wait 1; show; tap Yes; wait 1; tap Options; wait 1; show; tap Room; wait 2; show");
 			string[] shows = o.Split("> show");
 			Assert.DoesNotContain("exception:", o);
