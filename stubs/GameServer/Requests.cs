@@ -9,7 +9,7 @@ using System.Text;
 
 namespace GameServerStandIn {
     public class Account {
-        public int RID, Exp, Avatar, flag, Win, Lose, Star, MS, Researched, Gadget, UsedStar, Gold, Team, LastRank = -1, Location;
+        public int RID, Exp, Avatar, flag, Win, Lose, Star, MS, Researched, Gadget, UsedStar, Gold, Team, LastRank = -1;
         public string UUID, Name, URL = "", LOC = "";
         public Mech[] mechs = new Mech[5];
         public Dictionary<int, int> items = new Dictionary<int, int>();
@@ -120,7 +120,7 @@ namespace GameServerStandIn {
             case "MC2_Rank_Result.asp": return Rank(a, p);
             case "MC2_Mail_List.asp": return Mail(a, p);
             case "SEND_Invite.asp": return Invite(p);
-            case "LOC_Update.asp": a.Location = I(p, "LOC"); return R(108, 0).ToString();
+            case "LOC_Update.asp": return R(108, 0).ToString();
             case "ACC_BonusResult.asp": return Redeem(a, p);
             case "ACC_Delete.asp":
                 accounts.Remove(a);

@@ -5,7 +5,7 @@ using System.Globalization;
 using System.Runtime.CompilerServices;
 
 namespace UnityEngine {
-    public class AndroidJavaObject : IDisposable {
+    public class AndroidJavaObject {
         internal readonly string className;
         public AndroidJavaObject(string className, params object[] args) { this.className = className; }
         public void Call(string methodName, params object[] args) { Debug.Log("activity " + methodName + "(" + string.Join(", ", args) + ")"); AndroidActivity.Answer(methodName, args); }
@@ -22,7 +22,6 @@ namespace UnityEngine {
             throw new Exception("java.lang.NoSuchFieldError: " + fieldName);
         }
         public void SetStatic<T>(string fieldName, T val) { AndroidActivity.Answer("set " + fieldName, new object[] { val }); }
-        public void Dispose() { }
     }
 
     public class AndroidJavaClass : AndroidJavaObject {
@@ -32,7 +31,6 @@ namespace UnityEngine {
     // The game's activity on a device with no Google account, no payment and no ads. It answers getters at once
     // and sends results back as UnitySendMessage does: to the object named `receiver`, on the next frame.
     public static class AndroidActivity {
-        public static readonly List<string> Calls = new List<string>();
         public static string receiver = "Game";
         // The values of the package this activity belongs to.
         public static int market = 4;
@@ -40,7 +38,6 @@ namespace UnityEngine {
         static readonly List<KeyValuePair<string, string>> messages = new List<KeyValuePair<string, string>>();
 
         internal static object Answer(string method, object[] args) {
-            lock (Calls) Calls.Add(method + "(" + string.Join(", ", args) + ")");
             switch (method) {
                 case "getMarket": return market;
                 case "getVersionName": return versionName;
@@ -51,19 +48,16 @@ namespace UnityEngine {
                 case "GooglePlusSignIn": Send("GooglePlusSignInResult", ""); break;
                 case "GooglePlusSignOut": Send("GooglePlusSignOutResult", ""); break;
                 case "GooglePlusRevoke": Send("GooglePlusRevokeResult", ""); break;
-                case "SnsLogin": case "LOGIN": Send("SNSLoginResult", ""); break;
-                case "SnsLogout": case "LOGOUT": Send("SNSLogOut", "0"); break;
-                case "SnsGoodbye": Send("SNSGoodBye", "0"); break;
                 case "MakeMoney": Send("GoogleInAppResult", "\b-1\b"); break;
             }
             return null;
         }
 
-        static void Send(string callback, string value) { lock (Calls) messages.Add(new KeyValuePair<string, string>(callback, value)); }
+        static void Send(string callback, string value) { lock (messages) messages.Add(new KeyValuePair<string, string>(callback, value)); }
 
         static void Deliver() {
             KeyValuePair<string, string>[] due;
-            lock (Calls) { due = messages.ToArray(); messages.Clear(); }
+            lock (messages) { due = messages.ToArray(); messages.Clear(); }
             foreach (KeyValuePair<string, string> m in due) {
                 GameObject go = GameObject.Find(receiver);
                 if (go != null) go.SendMessage(m.Key, m.Value, SendMessageOptions.DontRequireReceiver);
@@ -74,7 +68,7 @@ namespace UnityEngine {
         [ModuleInitializer]
         internal static void Init() {
             Engine.BeforeFrame += Deliver;
-            Engine.SceneCleared += () => { lock (Calls) { Calls.Clear(); messages.Clear(); } };
+            Engine.SceneCleared += () => { lock (messages) messages.Clear(); };
         }
     }
 }

@@ -21,8 +21,6 @@ public class SysFontText : MonoBehaviour {
     [SerializeField] bool _updated;
 
     public string Text { get { return _text; } set { if (_text != value) { _text = value ?? ""; _updated = false; } } }
-    public int FontSize { get { return _fontSize; } set { _fontSize = value; _updated = false; } }
-    public bool IsMultiLine { get { return _isMultiLine; } set { _isMultiLine = value; _updated = false; } }
     public int MaxWidthPixels { get { return _maxWidthPixels; } set { _maxWidthPixels = value; _updated = false; } }
     public int MaxHeightPixels { get { return _maxHeightPixels; } set { _maxHeightPixels = value; _updated = false; } }
     public Color FontColor { get { return _fontColor; } set { _fontColor = value; } }
@@ -31,7 +29,6 @@ public class SysFontText : MonoBehaviour {
     // World units per texture pixel.
     public Vector2 sysFontScaler { get { return _scaler; } }
     public float TextWidthPixels { get { return _size.x; } }
-    public float TextHeightPixels { get { return _size.y; } }
 
     public void SetRescaler(float x, float y) { _scaler = new Vector2(x, y); }
     // A box in world units (0 keeps the current limit).

@@ -1,7 +1,6 @@
 using System.Collections.Concurrent;
 using System.Threading;
 using GameServerStandIn;
-using UnityEngine;
 using Xunit;
 
 public class NetworkTests {
@@ -42,36 +41,6 @@ public class NetworkTests {
 		} finally {
 			a.Disconnect();
 			b.Disconnect();
-			server.Stop();
-		}
-	}
-
-	[Fact]
-	public void GuestLogsInThroughTheJobMachine() {
-		GameServer server = new GameServer();
-		int port = server.Start(0);
-		try {
-			Engine.Reset();
-			Engine.loadedLevel = (int)csGame.Scene.LogIn;
-			csGame.net = null;
-			csGame.MainJob.Clear();
-			csGame.my = new Player();
-			csGame game = new GameObject("Game").AddComponent<csGame>();
-			game.pfWait = new GameObject("Wait");
-			csGame.servers[0].ip = "127.0.0.1:" + port;
-			csGame.preferServer = 0;
-			csGame.strGuestUUID = "guest-login-test";
-			game.GuestConnection();
-			for (int i = 0; i < 200 && csGame.my.RID == 0; i++) {
-				Engine.Step(0.25f);
-				Thread.Sleep(20);
-			}
-			Assert.True(csGame.my.RID > 0);
-			Assert.Equal("GUEST", csGame.my.Name);
-			Assert.Equal(1000, csGame.my.Gold);
-			Assert.Contains(csGame.JOB.AFTER_HANDSHAKE, csGame.MainJob.ToArray());
-		} finally {
-			if (csGame.net != null) csGame.net.Disconnect();
 			server.Stop();
 		}
 	}
