@@ -7,9 +7,10 @@ public class DeployTests {
 	[Fact]
 	public void PickAnAreaAndDeploy() {
 		using (PlayerProcess p = new PlayerProcess()) {
-			string o = p.Run(PlayerProcess.FirstStart + Transport + "tap 07; wait 1; tap Go; wait 1; show; tap 03; wait 1; tap Go; wait 5; show");
+			string o = p.Run(PlayerProcess.FirstStart + Transport + "tap 07; wait 1; tap Go; wait 1; show; tap 12; wait 1; tap Go; wait 5; show");
 			string[] shows = o.Split("> show");
 			Assert.DoesNotContain("exception:", o);
+			Assert.DoesNotContain("{0", o);
 			Assert.Contains("text: " + Line(csText.Type.AREA_NOT_ACCESSIBLE), shows[1]);
 			Assert.Contains("scene: CommandCenter", shows[1]);
 			Assert.Contains("scene: Arena00", shows[2]);
