@@ -16,7 +16,7 @@ public class TestDriveTests {
 			Assert.Contains("pfMedKit(Clone)", shows[2]);
 			Assert.DoesNotContain("pfMedKit(Clone)", shows[3]);
 			Assert.True(Distance(shows[5], turret) < Distance(shows[4], turret));
-			Assert.Contains(shows[6].Split('\n'), l => l.Contains("Demo Player") && l.Contains(name));
+			Assert.Contains(shows[6].Split('\n'), l => l.Contains("Demo Player") && l.Contains(name + "을 "));
 		}
 	}
 
