@@ -19,6 +19,7 @@ public class OptionsTests {
 			Assert.Contains("text: Code WELCOME: +500 G", shows[2]);
 			Assert.Contains("Copyright(c)2017 Sample Studio Ltd.", shows[3]);
 			Assert.Contains("text: Kim\n", shows[4]);
+			Assert.Contains("text: 1,500 G", shows[4]);
 			Assert.Contains("text: " + csText.get(csText.Type.TUTORIAL1).Split('/')[0], shows[4]);
 			Assert.Equal(5, shows.Length);
 			o = p.Run("wait 7; tap Guest; wait 8; touch 400 240; wait 8; show");

@@ -89,6 +89,10 @@ public class csOptionsDialog : csDialog {
 		csGame.theGame.ShowWait(true);
 		csGame.theGame.RequestRedimBonus(strCode, delegate(csTextFile src) {
 			csGame.theGame.ShowWait(false);
+			if (src.readScene(9)) {
+				csGame.my.Gold = src.getIntArg(0);
+				csGame.nDirty++;
+			}
 			if (src.readScene(10))
 				csGame.OnNotificaiton(src.readWholeSceneText(), 5f);
 		});
