@@ -208,7 +208,7 @@ public class csGameHelper : csMobileHelper {
 	}
 
 	public static void OpenBBS(int GID, int Sub, int RID, string strName, string strLocale) {
-		string url = "http://bbs.example/MobileBBS/Login.asp?param=";
+		string url = "https://bbs.example/MobileBBS/Login.asp?param=";
 		string param = GID + "\b" + Sub + '\b' + RID + '\b' + strName + '\b' + strLocale;
 		OpenBrowser(url + csTextFile.StringToBase64URLSafe(param), new Rect(Screen.width * 0.05f, Screen.height * 0.05f, Screen.width * 0.9f, Screen.height * 0.9f));
 	}

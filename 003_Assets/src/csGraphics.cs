@@ -64,8 +64,8 @@ public class csGraphics {
 		for (int i = 0; i < t.childCount; i++) {
 			Transform tc = t.GetChild(i).transform;
 			if (tc.gameObject.activeSelf) {
-				if (bIgnoreTextMesh || t.GetComponent<csMsText>() == null) {
-					Bounds bd = GetBounds(tc);
+				if (bIgnoreTextMesh || tc.GetComponent<csMsText>() == null) {
+					Bounds bd = GetBounds(tc, bIgnoreTextMesh);
 					if (bd.size != Vector3.zero) {
 						if (b.size == Vector3.zero)
 							b = bd;
@@ -81,9 +81,9 @@ public class csGraphics {
 	public static Bounds RecursiveMeshBB(GameObject go) {
 		MeshFilter[] meshFilters = go.GetComponentsInChildren<MeshFilter>();
 		if (meshFilters.Length > 0) {
-			var b = meshFilters[0].mesh.bounds;
+			var b = meshFilters[0].renderer.bounds;
 			for (int i = 1; i < meshFilters.Length; i++)
-				b.Encapsulate(meshFilters[i].mesh.bounds);
+				b.Encapsulate(meshFilters[i].renderer.bounds);
 			
 			return b;
 		}

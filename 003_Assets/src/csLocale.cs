@@ -84,7 +84,7 @@ public class csLocale {
 	}
 
 	public static double MoneyRate() {
-		return fWon2Locale[(int)curLoc];
+		return fWon2Locale[(int)curLoc < fWon2Locale.Length ? (int)curLoc : 1];
 	}
 	
 	public static float GetLocaleMoney(int won) {
@@ -130,6 +130,6 @@ public class csLocale {
 			}
 		}
 		
-		return (regionInfo != null) ? regionInfo.ThreeLetterWindowsRegionName : name;
+		return (regionInfo != null) ? regionInfo.EnglishName : name;
 	}
 }

@@ -59,7 +59,7 @@ public class csMsInputBox : csMobileHelper {
 	}
 
 	public void CloseKeyboard() {
-		if (keyboard != null && keyboard.active) {
+		if (keyboard != null) {
 			keyboard.active = false;
 			keyboard = null;
 		} else 

@@ -153,6 +153,7 @@ namespace UnityEngine {
             if (typed == null || open == null) return;
             open.text = typed;
             open.done = true;
+            open.active = false;
             typed = null;
         }
         internal static void Clear() { open = null; typed = null; }

@@ -17,7 +17,7 @@ public class AndroidTests {
 			Assert.Contains("text: 20 MS", shows[2]);
 			Assert.Contains("log: activity MakeupVideoAds()", shows[2]);
 			Assert.Contains("Buy (" + csText.get(csText.Type.ADS_FREE1P) + ")", shows[3]);
-			Assert.Contains("log: activity OpenWebWindow(http://bbs.example/", shows[3]);
+			Assert.Contains("log: activity OpenWebWindow(https://bbs.example/", shows[3]);
 		}
 	}
 }

@@ -179,7 +179,7 @@ public class csArena : csSyncBase
             mStream.SetLength(0);
             for (int i = 0; i < UnitList.Count; i++)
             {
-                if ( UnitList[i].name.Contains("(Clone)")) csNetEventHelper.InstantiateWarUnit("Units/Unit_" + szUnitName[UnitList[i].player.nType], UnitList[i].transform.position, UnitList[i].transform.rotation, UnitList[i].player.idTeam, UnitList[i].player.RID, ridNewBie, false);
+                if ( UnitList[i].name.Contains("(Clone)") && UnitList[i].player != null) csNetEventHelper.InstantiateWarUnit("Units/Unit_" + szUnitName[UnitList[i].player.nType], UnitList[i].transform.position, UnitList[i].transform.rotation, UnitList[i].player.idTeam, UnitList[i].player.RID, ridNewBie, false);
                 if ( UnitList[i].health_point != UnitList[i].org_HP || UnitList[i].armor_durability != UnitList[i].org_AP)
                 {
                     bw.Write(UnitList[i].RID);
@@ -1025,7 +1025,7 @@ public class csArena : csSyncBase
                 int honorFromServer = ((killer.idNativeTeam == unitDead.idNativeTeam) ? -3 : 1) * (int)unitDead.player.Level();
 
 			    if (honorFromServer < 0) killer.player.Win += honorFromServer;
-			    csNetEventHelper.YouEarn(byRID, honorFromServer,csNetEventHelper.BonusType.Honor);
+			    csNetEventHelper.YouEarn(assist, honorFromServer,csNetEventHelper.BonusType.Honor);
             }
             killer = GetUnit(byRID);
             if (byRID != unitDead.RID && killer != null && killer.player != null)
@@ -1122,7 +1122,7 @@ public class csArena : csSyncBase
                 OnYouveGot(0, csNetEventHelper.BonusType.Gold, 100 * csGame.Server_nResourceLevel);
                 OnYouveGot(0, csNetEventHelper.BonusType.Honor, 10 * (csGame.Server_UnitLevel + 1));
             }
-            else OnYouveGot(0, csNetEventHelper.BonusType.Honor, -10 * (csGame.Server_UnitLevel)); 
+            else OnYouveGot(0, csNetEventHelper.BonusType.Honor, -10 * (csGame.Server_UnitLevel + 1)); 
         }
     }
 
@@ -1587,7 +1587,7 @@ public class csArena : csSyncBase
 	{
 		if(csGame.bMasterServerMode) return;
 		AddMessage(csText.get(csText.Type.MAPPING_WARN1 + (int)warn), Color.red, 10, false);
-		PlayOneShot( sndMinion);
+		if(bSound) PlayOneShot( sndMinion);
 	}
     public void AddMessage(string strMsg, Color color, float tDuration = 10, bool bClear = false)
     {

@@ -557,7 +557,7 @@ public class csUnitBase : csDestructable
 		if(nAccAux[nAux] == 0 && GetCoolTime(nAux) > 0)
 			return false;
 		
-		if(nLeftAux[nAux] < 0)
+		if(nLeftAux[nAux] <= 0)
 			return false;
 		
 		return true;
@@ -842,7 +842,9 @@ public class csUnitBase : csDestructable
 				break;
 			
 			case Skill.ConfuseShot:
-				_idRuntimeTeam = csArena.theArena.GetUnit(e.ridFrom).idTeam;
+				csUnitBase unitFrom = csArena.theArena.GetUnit(e.ridFrom);
+				if(unitFrom != null)
+					_idRuntimeTeam = unitFrom.idTeam;
 				_unitTarget = null;
 				e.goFX = CreateEffectFX("pfConfused");
 				break;
@@ -1055,7 +1057,7 @@ public class csUnitBase : csDestructable
 					}
 					
 					float burn = Mathf.Min(health_point, (3 + e.nSkillLevel) * tmEngaging);
-					OnDamageImflicted(burn, e.ridFrom);
+					OnDamageImflicted(burn, e.ridFrom, burn);
 					OnHealthReduced(burn, e.ridFrom);
 					UpdateDamageEffect();
 				}

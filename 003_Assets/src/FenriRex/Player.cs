@@ -125,7 +125,7 @@ public class Player {
 
     public string strFancyName {
         get {
-            float lv = csGame.my.Level();
+            float lv = Level();
             string str = csText.get(csText.Type.FANCY_LEVEL_NAME).Split('/')[(int)Mathf.Clamp(lv-1, 0, 23)];
             if (lv >= 24) str += " " + ((int)lv - 24);
             return str;

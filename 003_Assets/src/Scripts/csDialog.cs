@@ -136,7 +136,10 @@ public class csDialog : csMobileHelper
 	{
 		if (bModal) 
 		{
-			Popup.Pop();
+			Stack above = new Stack();
+			while(Popup.Count > 0 && Popup.Peek() != this) above.Push(Popup.Pop());
+			if(Popup.Count > 0) Popup.Pop();
+			while(above.Count > 0) Popup.Push(above.Pop());
 			//modal gameobject destory process
 			if(goModal)
 			{
@@ -150,6 +153,7 @@ public class csDialog : csMobileHelper
 							gui.enabled = true;
 						}
 					}
+					ShowGUILayer(true);
 					Destroy(goModal);
 				}
 				else

@@ -266,7 +266,7 @@ public class csInputHelper : csMobileHelper
                     case Axis.DPadY: val = Input.GetAxis("joystick 8"); break;
                     case Axis.RightAnalogX: val = Input.GetAxis("joystick 3"); break;
                     case Axis.RightAnalogY: val = Input.GetAxis("joystick 4"); break;
-                    case Axis.LeftTrigger: val = -(Input.GetAxis("joystick 5") + 1f) / 2f; break;
+                    case Axis.LeftTrigger: val = (Input.GetAxis("joystick 5") + 1f) / 2f; break;
                     case Axis.RightTrigger: val = (Input.GetAxis("joystick 6") + 1f) / 2f; break;
                 }
                 break;
@@ -635,7 +635,7 @@ public class csInputHelper : csMobileHelper
 		}
 
         Vector3 screenPos = cam.WorldToScreenPoint(bound.center);
-        Ray ray = Camera.main.ScreenPointToRay(screenPos);
+        Ray ray = cam.ScreenPointToRay(screenPos);
         RaycastHit hit;
         if (Physics.Raycast(ray, out hit))
             if (hit.collider.gameObject.transform.tag == "ScrollView" && ui.layer == LayerScrollItem)

@@ -44,7 +44,7 @@ public class csAnimDrone : csAnimUnitBase
     public override bool CanHit(Vector3 posTarget)
     {
         if (base.CanHit(posTarget))
-            return (Vector3.Dot(transform.forward, posTarget) > 0.9f);
+            return (Vector3.Dot(transform.forward, posTarget - transform.position) > 0.9f);
         return false;
     }
 

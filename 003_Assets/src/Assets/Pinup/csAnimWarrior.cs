@@ -127,7 +127,7 @@ public class csAnimWarrior : csAnimUnitBase
             bGrounded = true;
     }
 
-    void OnCollisionLeave(Collision col)
+    void OnCollisionExit(Collision col)
     {
         if(col.gameObject.layer == 15)
             bGrounded = false;

@@ -104,7 +104,7 @@ public class csIntro : csMobileHelper {
 				break;
 			case 3 :
 				Backward();
-				Camera.main.backgroundColor = Color.Lerp( Color.black, Color.white, 3.0f - tmWait );
+				Camera.main.backgroundColor = Color.Lerp( Color.black, Color.white, tmTick / tmWait );
 				break;
 			case 5 :
 				Camera.main.backgroundColor = Color.Lerp( Color.white, Color.gray, tmTick / tmWait );
@@ -131,7 +131,7 @@ public class csIntro : csMobileHelper {
 
 		if( nJumpStep > nStep )
 		if( Input.GetMouseButtonDown( 0 ) || Input.GetButtonDown( "Fire1" ) ) {
-			OnStart( nJumpStep );
+			OnStart( nStep = nJumpStep );
 		}
 	}
 

@@ -278,7 +278,7 @@ public class csCommandCenter : csMobileHelper {
 			break;
 		
 		case 23:
-			string 	url 	= "http://bbs.example/MobileBBS/Login.asp?param=";
+			string 	url 	= "https://bbs.example/MobileBBS/Login.asp?param=";
 			string	query	= "9\b0\b" + csGame.my.RID + "\b" + csGame.myOrgName + "\b" + csLocale.getLanguage();
 			query = csTextFile.StringToBase64URLSafe(query);
 			csGameHelper.OpenBrowser(url + query, new Rect(0, 0, Screen.width * 0.9f, Screen.height * 0.9f), null);
@@ -451,6 +451,7 @@ public class csCommandCenter : csMobileHelper {
 					ResetSkill(unitFocused);
 				}
 				if(nDisplayedRepairMS != nNewRepairTime) {
+					nDisplayedRepairMS = nNewRepairTime;
 					UpdateDialogText(nNewRepairTime > 0 ? csText.Type.GARAGE_REPAIR_HELP : csText.Type.GARAGE_HELP_FORCE);
 				}
 			}
@@ -517,7 +518,7 @@ public class csCommandCenter : csMobileHelper {
 	
 	#region TRANSPORT
 	private int GadgetBarterRate() {
-		return Mathf.Max(1, (int)(Mathf.Clamp(3f - csGame.my.Level() / 10f, 1f, 2f) + Mathf.Clamp(csGame.my.Lose * 5 / (csGame.my.Lose + csGame.my.Lose + 1), 0, 1)));
+		return Mathf.Max(1, (int)(Mathf.Clamp(3f - csGame.my.Level() / 10f, 1f, 2f) + Mathf.Clamp(csGame.my.Lose * 5 / (csGame.my.Win + csGame.my.Lose + 1), 0, 1)));
 	}
 	
 	private bool cbChangeSide(int nSelect) {
@@ -538,7 +539,9 @@ public class csCommandCenter : csMobileHelper {
 				csGame.my.idTeam = newTeam;
 				csGame.theGame.UpdateFMSTopic();
 				UpdateFlag();
-				csGame.net.EnterRoom(csGame.my.idTeam + 2);
+				if(csGame.net != null) {
+					csGame.net.EnterRoom(csGame.my.idTeam + 2);
+				}
 			}
 			else {
 				csGame.theGame.OnShortageOfResource(false);

@@ -100,13 +100,13 @@ public class csDestructable : csSyncObject {
         var dmgImflict = Mathf.Min(dmg, health_point) + dmgAreaOnSpot - dmg;
         if (dmgImflict > 0)
         {
-            OnDamageImflicted(dmgImflict, ridFrom);
+            OnDamageImflicted(dmgImflict, ridFrom, dmg);
         }
         OnHealthReduced(dmg, ridFrom);
 		return true;
 	}
 
-    protected void OnDamageImflicted(float dmgImflict, int ridFrom)
+    protected void OnDamageImflicted(float dmgImflict, int ridFrom, float dmgHealth)
     {
         if (!csArena.bAmIServer)
         {
@@ -119,7 +119,7 @@ public class csDestructable : csSyncObject {
         acc_dmg += dmgImflict;
         if (ridFrom > 0)
         {
-            csArena.theArena.RecordDamageDeal(ridFrom, dmgImflict, health_point <= dmgImflict);
+            csArena.theArena.RecordDamageDeal(ridFrom, dmgImflict, health_point <= dmgHealth);
         }
     }
 	
@@ -226,7 +226,7 @@ public class csDestructable : csSyncObject {
         }
         if (damages.Count>0)
         {
-            damages.Sort((x, y) => (int)(x.fImpact - y.fImpact));
+            damages.Sort((x, y) => y.fImpact.CompareTo(x.fImpact));
             result = damages[0].RID;
         }
         damages.Clear();
@@ -237,7 +237,7 @@ public class csDestructable : csSyncObject {
     {
         if (damages != null && damages.Count > 0)
         {
-            damages.Sort((x, y) => (int)(x.fImpact - y.fImpact));
+            damages.Sort((x, y) => y.fImpact.CompareTo(x.fImpact));
             ridDefault = damages[0].RID;
         }
         return ridDefault;

@@ -102,7 +102,7 @@ public class csGuidedMissile : csProjectile {
 			this.state = State.AfterEffect;
 			if(csArena.bAmIServer)
             {
-				csArena.theArena.DoAreaHit(unitLaucher.RID,
+				csArena.theArena.DoAreaHit(ridFrom,
                     transform.position, 
                     this.sizeSplash, 
                     this.dmg_width, this.dmg_height);

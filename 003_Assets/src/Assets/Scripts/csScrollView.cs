@@ -89,7 +89,7 @@ public class csScrollView : csMobileHelper
 
 		Vector2 vPos = (Vector2)(document.position + orgViewport - bb.min);
 		vPos += vOffset;
-		document.position = vPos; 
+		document.position = new Vector3(vPos.x, vPos.y, document.position.z); 
 		
 		Vector2 Size = (Vector2)(document.InverseTransformPoint(bb.max)-document.InverseTransformPoint(bb.min));
 		Size += vOffset;

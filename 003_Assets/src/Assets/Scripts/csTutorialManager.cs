@@ -152,6 +152,10 @@ public class csTutorialManager : csMobileHelper
 				nSubStep=-1;
 			}
 			return;
+		case 10:
+		case 11:
+		case 12: // last steps wait for the user's reaction
+			return;
 		}
 		nSubStep++;
 		if(dlg==null){

@@ -32,6 +32,7 @@ public class csMailDialog : csDialog {
 		base.Start();
 		csGameHelper.ShowBanner(true);
 		
+		history.Clear();
 		Tab2Group(Page.MailBox);
 	}
 

@@ -66,8 +66,7 @@ public class csMailList : csMobileHelper {
 	// Update is called once per frame
 	public void Update () {
 		if(bDirty) {
-			if(mails.Count == 0)
-				strNotify.gameObject.SetActive(true);
+			strNotify.gameObject.SetActive(mails.Count == 0);
 	
 			RedrawMails(viewMail);
 			bDirty = false;

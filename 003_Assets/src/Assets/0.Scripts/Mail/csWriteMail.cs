@@ -54,7 +54,7 @@ public class csWriteMail : csMobileHelper {
 	bool IsMailCompleted() {
 		if(inputs[0].msText.strText.Length <= 2) return false;
 		if(inputs[1].msText.strText.Length == 0) return false;
-		if(csGame.my.Name.ToUpper().StartsWith(inputs[0].msText.strText.ToUpper())) return false;
+		if(csGame.my.Name.ToUpper() == inputs[0].msText.strText.ToUpper()) return false;
 		if(csGame.my.Gold < 100) {
 			csTopmostDialog.Create(this,  Vector3.zero, csText.get(csText.Type.GARAGE_WARN), csText.get(csText.Type.GARAGE_NOT_ENOUGH_MONEY) + "\n< 100 Gold", csText.get(csText.Type.OK), delegate(int react) {
 				return false;
@@ -96,6 +96,7 @@ public class csWriteMail : csMobileHelper {
 
 				case -2:
 				case -1:
+					inputs[0].strMaking = string.Empty;
 					inputs[0].msText.UpdateText(string.Empty, 0, 0);
 					strMessage = csText.get(csText.Type.MAIL_SEND_FAILED);
 					break;
@@ -119,7 +120,8 @@ public class csWriteMail : csMobileHelper {
 	    if ((keyboard != null) && keyboard.active) {
 	        keyboard.active = false;
 	        keyboard = null;
-		} else if(editing != null) editing.UpdateText();
+		}
+		if(editing != null) editing.UpdateText();
 		
 		editing = null;
 	}

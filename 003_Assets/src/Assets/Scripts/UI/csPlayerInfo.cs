@@ -66,7 +66,7 @@ public class csPlayerInfo : MonoBehaviour {
 
 	public static string ShortName(string org, int nMax)
 	{
-		if(org == null || org.Length < nMax) return org;
+		if(org == null || org.Length <= nMax) return org;
 		return org.Substring(0, Mathf.Min(org.Length, nMax)) + "…";
 	}
 

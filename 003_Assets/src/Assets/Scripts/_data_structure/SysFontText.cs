@@ -75,8 +75,7 @@ public class csMsText : MonoBehaviour {
 
 	public void OnLocaleChanged() {
 		if ( idText != csText.Type.NONE ) {
-			strText = csText.get( idText );
-			UpdateText(strText);
+			UpdateText( csText.get( idText ) );
 		}
 	}
 

@@ -80,7 +80,7 @@ public class csSimpleButton : csMobileHelper
 	bool IsMyLineage(Transform t, int nLimit = 1)
 	{
 		Transform p = transform.parent;
-		for( int i = 0; i < nLimit; i++ )
+		for( int i = 0; i < nLimit && p != null; i++ )
 		{
 			if( t.root == p ) return true;
 			p = p.parent;

@@ -18,10 +18,10 @@ public class csSimpleLookAt : MonoBehaviour
 		
 		if( fZoomRate != 1.0f )
 		{
+			transform.localPosition = orgPosition;
+			
 			// calculate dV * fRate
 			Vector3 dV = transform.position - camLookAt.transform.position;
-			
-			transform.localPosition = orgPosition;
 			
 			transform.Translate( dV * fZoomRate, Space.World );	
 		}

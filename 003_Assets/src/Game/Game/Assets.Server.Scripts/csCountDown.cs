@@ -26,6 +26,7 @@ public class csCountDown : csMobileHelper
         if (tExact < DateTime.UtcNow)
         {
             if (cb != null) cb();
+            cb = null;
             if (AutoDestruct) Destroy(gameObject);
         }
         else txtCountDown.UpdateText(string.Format(strFormat, (tExact - DateTime.UtcNow).TotalMilliseconds / 1000), 0, 0);

@@ -179,7 +179,7 @@ public class csFlagArea : csSyncBase {
 
     void OnTriggerStay(Collider c)
     {
-        csUnitBase unit = c.attachedRigidbody.GetComponent<csUnitBase>();
-        if (unit.IsAlive) idTryTeam = unit.idTeam;
+        csUnitBase unit = c.attachedRigidbody ? c.attachedRigidbody.GetComponent<csUnitBase>() : null;
+        if (unit != null && unit.IsAlive) idTryTeam = unit.idTeam;
     }
 }

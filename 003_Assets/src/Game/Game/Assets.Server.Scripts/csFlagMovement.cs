@@ -35,7 +35,7 @@ public class csFlagMovement : MonoBehaviour {
             }
             else
             {
-                fDir = Mathf.LerpAngle(fDir, Mathf.Clamp(NA(transform.localEulerAngles.y), min, max), Time.deltaTime);
+                fDir = Mathf.LerpAngle(fDir, Mathf.Clamp(NA(transform.localEulerAngles.x), min, max), Time.deltaTime);
                 transform.localEulerAngles = new Vector3(fDir, 0, 0);
             }
 

@@ -171,12 +171,13 @@ public class csMsgLogDialog : csDialog {
             keyboard = null;
         }
         strChat = string.Empty;
+        bTyping = false;
     }
 
     void DoAction() {
 
         if (bTyping) {
-            strChat.Trim();
+            strChat = strChat.Trim();
             if (strChat.Length > 0) {
                 csGame.net.Talk(0, csGame.my.RID, 0, System.Text.Encoding.UTF8.GetBytes(strChat.ToCharArray()), true);
             }

@@ -645,7 +645,7 @@ public class csGame : csGameHelper {
 				foreach( imgCallbacks query in querys.ToArray() ) {
 					if( query.url == url && query.cb != null ) {
 						if( www.error == null )
-							query.cb( url, www.texture );
+							try { query.cb( url, www.texture ); } catch( System.Exception e ) { Debug.LogException( e ); }
 						querys.Remove( query );
 					}
 					if( query.cb == null )
@@ -660,6 +660,7 @@ public class csGame : csGameHelper {
 			}else
 				friendImages[ url ] = tex;
 		}			
+		www.Dispose();
 	}
 	
 	private void LoadPicture( string url ) {
@@ -1483,6 +1484,7 @@ public class csGame : csGameHelper {
 		tex.Apply();
 		
 		byte[] bytes = tex.EncodeToJPG(75);
+		Destroy(tex);
 		string strImagePath = Application.persistentDataPath + "/ScreenShot.jpg";
 		
 		System.IO.File.WriteAllBytes( strImagePath, bytes);

@@ -240,7 +240,7 @@ public class csProjectile : csMobileHelper
 			posContact = hit.point;
 			OnCollide(hit.collider.gameObject);
 		}
-		if (Physics.Linecast (transform.position, transform.position + transform.forward * d, out hit, 1 << (int)Layers.Bullet))
+		if (enabled && Physics.Linecast (transform.position, transform.position + transform.forward * d, out hit, 1 << (int)Layers.Bullet))
 		{
 			posContact = hit.point;
 			OnCollide(hit.collider.gameObject);

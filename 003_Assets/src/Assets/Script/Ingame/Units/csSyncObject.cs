@@ -22,7 +22,7 @@ public class csSyncObject : csSyncBase
 	{
 		get
 		{
-			return velocity.magnitude / Time.fixedDeltaTime;
+			return velocity.magnitude;
 		}
 	}
 	public override void Start ()

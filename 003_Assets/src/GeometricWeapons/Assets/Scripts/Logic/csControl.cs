@@ -819,7 +819,7 @@ public class csControl : csSyncBase, interfaceControl {
 					if (myUnit.IsEngaged && myUnit.unitTarget != null && myUnit.CanHit (myUnit.unitTarget.posCenter)) {
 						break;
 					}
-					break;
+					continue;
 				case csUnitBase.Skill.AreaAttackBoost:
 				case csUnitBase.Skill.AreaArmorBoost:
 				case csUnitBase.Skill.AreaDotRepair:

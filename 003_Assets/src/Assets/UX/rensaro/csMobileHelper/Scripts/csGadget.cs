@@ -30,7 +30,7 @@ public class csGadget : csDropObject
         Vector3 from = transform.position;
         from.y = 200;
         RaycastHit hit;
-        if (Physics.Raycast(transform.position, -Vector3.up, out hit, 1000.0f,  1<<0x0F)) {
+        if (Physics.Raycast(from, -Vector3.up, out hit, 1000.0f,  1<<0x0F)) {
             return hit.point;
         }
 

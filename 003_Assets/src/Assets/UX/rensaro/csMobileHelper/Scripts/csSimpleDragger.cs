@@ -45,6 +45,7 @@ public class csSimpleDragger : MonoBehaviour
         Ray ray;
         foreach(Touch touch in Input.touches) {
             ray = cam.ScreenPointToRay(touch.position);
+            if (touch.phase == TouchPhase.Ended) OnEnd();
             if (csMobileHelper.IsThereStaticUI(touch.position)) continue;
 
 

@@ -130,7 +130,7 @@ public class csAreaSelectDialog : csDialog {
 		// check privilege : world's boss only for boss
 		if(csAreaSelectButton.focused == null)	return false;
 		int myArea	= csAreaSelectButton.focused.id;
-		if(myTeam == 0 && myArea == 0 || myTeam == 1 && myArea == 7)	return true;
+		if(myTeam == 0 && myArea == 1 || myTeam == 1 && myArea == 7)	return true;
 		foreach(csAreaSelectButton area in areas) {
 			// area linked to current area who's in the same team?
 			if(area.id == myArea && area.idTeam == myTeam
