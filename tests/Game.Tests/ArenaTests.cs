@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text;
 using System.Threading;
 using GameServerStandIn;
+using UnityEngine;
 using Xunit;
 
 // Jobs 14 and 15: one match in area 4 (neutral): a master server (N:4) and a new player against one game server stand-in,
@@ -76,5 +77,82 @@ public class ArenaTests : IClassFixture<ArenaTests.Play> {
 		Assert.True(joined > 0 && match.master.IndexOf("Room:4, User:0", joined) > 0);
 		Assert.Contains("[1] Area_Update.asp?T=1&P=4&P1=0", match.server);
 		Assert.Contains("[1] Area_Update.asp?T=2&P=1001&P1=750&P2=20", match.server);
+	}
+
+	// Damage from several attackers: the best enemy is the one who did the most, the assist the next after the killer,
+	// even when the two are less than one point apart.
+	[Fact]
+	public void BestEnemyAndAssistDidTheMostDamage() {
+		Engine.Reset();
+		csDestructable target = new GameObject("Target").AddComponent<csDestructable>();
+		Engine.Step(0.02f);
+		target.EnableDamageMeter();
+		target.RecordDamage(1, 30f);
+		target.RecordDamage(2, 5f);
+		target.RecordDamage(3, 20.2f);
+		target.RecordDamage(4, 20.8f);
+		Assert.Equal(1, target.FindBestEnemy());
+		Assert.Equal(4, target.FindAssist(1));
+	}
+
+	// A body that is no unit (a missile flying over it) inside the refinery's range: no error on any physics step.
+	[Fact]
+	public void RefineryIgnoresABodyThatIsNoUnit() {
+		Engine.Reset();
+		GameObject area = new GameObject("Refinery");
+		area.SetActive(false);
+		SphereCollider range = area.AddComponent<SphereCollider>();
+		range.radius = 12;
+		range.isTrigger = true;
+		area.AddComponent<LineRenderer>();
+		csFlagArea flag = area.AddComponent<csFlagArea>();
+		flag.trRange = Part(area, "Range");
+		flag.trRange.gameObject.AddComponent<ParticleSystem>();
+		flag.trRange.gameObject.AddComponent<csSimpleRotate>();
+		flag.leftTime = new[] { Part(area, "Left0"), Part(area, "Left1") };
+		flag.gauge = new[] { Part(area, "Gauge0"), Part(area, "Gauge1") };
+		area.SetActive(true);
+		GameObject missile = new GameObject("Missile");
+		missile.AddComponent<Rigidbody>().useGravity = false;
+		missile.AddComponent<BoxCollider>();
+		int errors = Engine.errorCount;
+		for (int i = 0; i < 5; i++) Engine.Step(0.02f);
+		Assert.Equal(errors, Engine.errorCount);
+	}
+
+	static Transform Part(GameObject area, string name) {
+		GameObject go = new GameObject(name);
+		go.transform.parent = area.transform;
+		go.AddComponent<MeshRenderer>();
+		return go.transform;
+	}
+
+	// The drone far from the world's origin hits a target in front of it, not one behind it.
+	[Fact]
+	public void DroneHitsOnlyInFront() {
+		Engine.Reset();
+		GameObject drone = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Units/Unit_Drone"), new Vector3(280, 16, 260), Quaternion.identity);
+		csAnimDrone unit = drone.GetComponent<csAnimDrone>();
+		Engine.Step(0.02f);
+		Assert.True(unit.CanHit(new Vector3(280, 16, 280)));
+		Assert.False(unit.CanHit(new Vector3(280, 16, 240)));
+	}
+
+	// The warrior lifted off the ground does not walk in the air.
+	[Fact]
+	public void WarriorWalksOnlyOnTheGround() {
+		Engine.Reset();
+		GameObject ground = new GameObject("Ground");
+		ground.layer = 15;
+		ground.transform.position = new Vector3(0, -0.5f, 0);
+		ground.AddComponent<BoxCollider>().size = new Vector3(100, 1, 100);
+		GameObject warrior = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Units/Unit_W"), Vector3.zero, Quaternion.identity);
+		csAnimWarrior unit = warrior.GetComponent<csAnimWarrior>();
+		for (int i = 0; i < 10; i++) Engine.Step(0.02f);
+		warrior.transform.position = new Vector3(0, 30, 0);
+		for (int i = 0; i < 2; i++) Engine.Step(0.02f);
+		Vector3 before = warrior.transform.position;
+		unit.NextFrame(1f, 0f);
+		Assert.Equal(before.z, warrior.transform.position.z);
 	}
 }

@@ -1,3 +1,4 @@
+using UnityEngine;
 using Xunit;
 
 public class GamepadTests {
@@ -14,6 +15,29 @@ public class GamepadTests {
 			Assert.Contains("log: activity GooglePlusSignIn()", shows[0]);
 			Assert.Contains("scene: LogIn", shows[1]);
 			Assert.Contains("scene: CommandCenter", shows[2]);
+		}
+	}
+
+	// A PlayStation pad: its left trigger pulled all the way presses the button marked (L2).
+	[Fact]
+	public void PsLeftTriggerPressesL2() {
+		Engine.Reset();
+		InputFeed.joysticks.Add("PS3 Controller");
+		try {
+			GameObject cam = new GameObject("Main Camera");
+			cam.tag = "MainCamera";
+			cam.transform.position = new Vector3(0, 0, -10);
+			cam.AddComponent<Camera>();
+			GameObject button = new GameObject("Boost(L2)");
+			button.AddComponent<BoxCollider>();
+			button.AddComponent<csSimpleButton>();
+			new GameObject("Input").AddComponent<csInputHelper>();
+			for (int i = 0; i < 3; i++) Engine.Step(0.02f);
+			InputFeed.Axis("joystick 5", 1f);
+			for (int i = 0; i < 3; i++) Engine.Step(0.02f);
+			Assert.Equal("Boost(L2)[D]", button.name);
+		} finally {
+			InputFeed.joysticks.Clear();
 		}
 	}
 }
