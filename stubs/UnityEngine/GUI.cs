@@ -133,7 +133,7 @@ namespace UnityEngine {
         }
     }
 
-    // The on-screen keyboard; the Player types into it through InputFeed.Type.
+    // The on-screen keyboard; the Player types into it through InputFeed.Type. Done, it hides (no longer active), as the device's does.
     public class TouchScreenKeyboard {
         static TouchScreenKeyboard open;
         internal static string typed;
