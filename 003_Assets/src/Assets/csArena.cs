@@ -468,7 +468,7 @@ public class csArena : csSyncBase
                 cc.EnableSync(cc);
                 cc.localInput       = null;
 
-                if( !bAmIServer ) PlayOneShot((idTeam == myUnit.idNativeTeam) ? sndEnter : sndLose);
+                if( !bAmIServer && myUnit != null ) PlayOneShot((idTeam == myUnit.idNativeTeam) ? sndEnter : sndLose);
             }
             cc.netInput = new NetControl();
             if (bAmIServer) cc.EnableDamageMeter();
