@@ -120,6 +120,7 @@ public class ArenaTests : IClassFixture<ArenaTests.Play> {
 		Assert.Equal(errors, Engine.errorCount);
 	}
 
+	// A part of the refinery: a child with a renderer.
 	static Transform Part(GameObject area, string name) {
 		GameObject go = new GameObject(name);
 		go.transform.parent = area.transform;
@@ -141,11 +142,7 @@ public class ArenaTests : IClassFixture<ArenaTests.Play> {
 	// The warrior lifted off the ground does not walk in the air.
 	[Fact]
 	public void WarriorWalksOnlyOnTheGround() {
-		Engine.Reset();
-		GameObject ground = new GameObject("Ground");
-		ground.layer = 15;
-		ground.transform.position = new Vector3(0, -0.5f, 0);
-		ground.AddComponent<BoxCollider>().size = new Vector3(100, 1, 100);
+		Ground();
 		GameObject warrior = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Units/Unit_W"), Vector3.zero, Quaternion.identity);
 		csAnimWarrior unit = warrior.GetComponent<csAnimWarrior>();
 		for (int i = 0; i < 10; i++) Engine.Step(0.02f);
@@ -154,5 +151,24 @@ public class ArenaTests : IClassFixture<ArenaTests.Play> {
 		Vector3 before = warrior.transform.position;
 		unit.NextFrame(1f, 0f);
 		Assert.Equal(before.z, warrior.transform.position.z);
+	}
+
+	// A gadget dropped a little below the ground's surface lands on it.
+	[Fact]
+	public void GadgetLandsOnTheGround() {
+		Ground();
+		GameObject gadget = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Units/pfGadget"), new Vector3(3, -0.1f, 4), Quaternion.identity);
+		Assert.NotNull(gadget.GetComponent<csGadget>());
+		Engine.Step(0.02f);
+		Assert.Equal(new Vector3(3, 1, 4), gadget.transform.position);
+	}
+
+	// A new world with only the ground (layer 15), its surface at height 0.
+	static void Ground() {
+		Engine.Reset();
+		GameObject ground = new GameObject("Ground");
+		ground.layer = 15;
+		ground.transform.position = new Vector3(0, -0.5f, 0);
+		ground.AddComponent<BoxCollider>().size = new Vector3(100, 1, 100);
 	}
 }

@@ -27,20 +27,6 @@ public class TestDriveTests {
 		return int.Parse(lines[Array.LastIndexOf(lines, name) + 1].Substring(6));
 	}
 
-	// A gadget dropped a little below the ground's surface lands on it.
-	[Fact]
-	public void GadgetLandsOnTheGround() {
-		Engine.Reset();
-		GameObject ground = new GameObject("Ground");
-		ground.layer = 15;
-		ground.transform.position = new Vector3(0, -0.5f, 0);
-		ground.AddComponent<BoxCollider>().size = new Vector3(100, 1, 100);
-		GameObject gadget = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Units/pfGadget"), new Vector3(3, -0.1f, 4), Quaternion.identity);
-		Assert.NotNull(gadget.GetComponent<csGadget>());
-		Engine.Step(0.02f);
-		Assert.Equal(new Vector3(3, 1, 4), gadget.transform.position);
-	}
-
 	// A confusing shot whose shooter has left the arena: no error, and the unit stays on its team.
 	[Fact]
 	public void ConfuseShotFromAShooterWhoLeft() {
