@@ -28,10 +28,17 @@ public class ArenaTests : IClassFixture<ArenaTests.Play> {
 					m.BeginOutputReadLine();
 					m.StandardInput.Write(string.Concat(Enumerable.Repeat("wait 5\nshow\n", 400)));
 					m.StandardInput.Flush();
-					client = p.Run(PlayerProcess.FirstStart + "tap Next; wait 2; tap Room; wait 3; tap 04; wait 1; tap Go; wait 10; tap Skill1; wait 1; show; "
-						+ "axis Vertical 1; wait 0.6; axis Vertical 0; wait 2; axis Vertical -1; wait 0.4; axis Vertical 0; tap Send; type hello; wait 1; show; wait 15; show; "
-						+ "axis Vertical -1; wait 0.6; axis Vertical 0; wait 4.8; axis Vertical 1; wait 0.4; axis Vertical 0; wait 3; "
-						+ "tap Skill0; axis Horizontal 1; wait 0.5; tap Skill2; wait 220; show", "S:127.0.0.1:17470");
+					using (Process c = p.Start("S:127.0.0.1:17470")) {
+						client = PlayerProcess.Step(c, PlayerProcess.FirstStart + "tap Next; wait 2; tap Room; wait 3; tap 04; wait 1; tap Go; wait 10; tap Skill1; wait 1; show; "
+							+ "axis Vertical 1; wait 0.6; axis Vertical 0; wait 2; axis Vertical -1; wait 0.2; axis Vertical 0; tap Send; type hello; wait 1; show");
+						// The master runs on its own clock: a short brake, that it takes for no reverse cruise, and a wait at the refinery until the capture shows.
+						string seized = "";
+						for (int i = 0; i < 60 && !seized.Contains(string.Format(csText.get(csText.Type.ARENA_INVADE), 4)); i++)
+							seized = PlayerProcess.Step(c, "wait 1; show");
+						client += seized + PlayerProcess.Step(c, "axis Vertical -1; wait 0.6; axis Vertical 0; wait 4.8; axis Vertical 1; wait 0.4; axis Vertical 0; wait 3; "
+							+ "tap Skill0; axis Horizontal 1; wait 0.5; tap Skill2; wait 220; show; quit");
+						c.WaitForExit();
+					}
 					Thread.Sleep(1000);
 					m.Kill();
 					m.WaitForExit();
