@@ -37,7 +37,7 @@ namespace GameServerStandIn {
             lock (gate) foreach (Conn c in conns.ToArray()) c.tcp.Close();
         }
 
-        // A text line shown by csGame.OnNotificaiton on every connected game.
+        // A text line shown by csGame.OnNotification on every connected game.
         public void Notify(string text) {
             lock (gate) foreach (Conn c in conns) Send(c, Frame(8, w => { w.Write(text); w.Write(5f); }));
         }

@@ -29,7 +29,7 @@ public class csArena : csSyncBase
 	public GUISkin HUDSkin;
 	public static bool IsReady { get { return theArena != null && theArena.syncRoot != null; } }
 	
-	[HeaderAttribute("Information")]
+	[Header("Information")]
 	public csPlayerInfo infoTarget;
 	public csPlayerInfo[] infoDisplay;
 	public static bool bHalfGameMode = false;
@@ -55,7 +55,7 @@ public class csArena : csSyncBase
     {
         if (csGame.bMasterServerMode) return;
 
-        GameObject goEffect = (GameObject)Instantiate(ResourceLoad("Effects/", effect), new Vector3(position.x, position.y, position.z), Quaternion.identity);
+        GameObject goEffect = (GameObject)Instantiate(ResourceLoad("Effects/", effect), position, Quaternion.identity);
         if (tAutoDestruct > 0) Destroy(goEffect, tAutoDestruct);
     }
 
@@ -95,7 +95,7 @@ public class csArena : csSyncBase
     [HideInInspector]
     public List<csUnitBase> UnitList = new List<csUnitBase>();
 
-    float yScorllAlert;
+    float yScrollAlert;
     List<Alert> AlertList = new List<Alert>();
     StringBuilder sb = new StringBuilder(32);
     public AudioClip sndWin, sndLose, sndScore;
@@ -161,7 +161,7 @@ public class csArena : csSyncBase
         MemoryStream mStream = new MemoryStream();
         BinaryWriter bw = new BinaryWriter(mStream);
         bw.Write(csGame.Server_idRuleTeam);
-        csNetEventHelper.SyncObject(myMapVersion, (byte)16, mStream.ToArray(), ridNewBie);
+        csNetEventHelper.SyncObject(myMapVersion, (byte)csNetEventHelper.NetEvent.MapVersion, mStream.ToArray(), ridNewBie);
 
         mStream.SetLength(0);
         lock (UnitList)
@@ -175,7 +175,7 @@ public class csArena : csSyncBase
                 csNetEventHelper.WriteHalf3(ref bw, UnitList[i].transform.position);
                 csNetEventHelper.WriteQuaternion(ref bw, UnitList[i].transform.rotation);
             }
-            if (mStream.Length > 0) csNetEventHelper.SyncObject(RID, (byte)15, mStream.ToArray(), ridNewBie);
+            if (mStream.Length > 0) csNetEventHelper.SyncObject(RID, (byte)csNetEventHelper.NetEvent.RepositionUnits, mStream.ToArray(), ridNewBie);
             mStream.SetLength(0);
             for (int i = 0; i < UnitList.Count; i++)
             {
@@ -202,13 +202,13 @@ public class csArena : csSyncBase
                         }
                     }
                 }
-                if (mStream.Length > 0) csNetEventHelper.SyncObject(UnitList[i].RID, (byte)28, mStream.ToArray(), ridNewBie);
+                if (mStream.Length > 0) csNetEventHelper.SyncObject(UnitList[i].RID, (byte)csNetEventHelper.NetEvent.AddEffects, mStream.ToArray(), ridNewBie);
             }
         }
 
         mStream.SetLength(0);
         foreach ( KeyValuePair<int, csDropObject> p in csDropObject.drops ) p.Value.SyncWrite(ref bw);
-        if (mStream.Length > 0) csNetEventHelper.SyncObject(RID, (byte)30, mStream.ToArray(), ridNewBie);
+        if (mStream.Length > 0) csNetEventHelper.SyncObject(RID, (byte)csNetEventHelper.NetEvent.DropObjects, mStream.ToArray(), ridNewBie);
 
         foreach (csFlagArea fl in csFlagArea.Refinerys)
             fl.WelcomeSync( ridNewBie);
@@ -364,17 +364,17 @@ public class csArena : csSyncBase
 	{
         lock (UnitList)
         {
-            foreach (csUnitBase xx in UnitList)
+            foreach (csUnitBase unit in UnitList)
             {
-                xx.isClient = !bAmIServer;
-                xx.EnableSync(xx);
-                if (bAmIServer) xx.EnableDamageMeter();
-                else if (xx != myUnit)
+                unit.isClient = !bAmIServer;
+                unit.EnableSync(unit);
+                if (bAmIServer) unit.EnableDamageMeter();
+                else if (unit != myUnit)
                 {
-                    xx.netInput = new NetControl();
-                    xx.localInput = null;
+                    unit.netInput = new NetControl();
+                    unit.localInput = null;
 
-                    csControl ctrl = xx.GetComponent<csControl>();
+                    csControl ctrl = unit.GetComponent<csControl>();
                     if( ctrl != null ) ctrl.enabled = false;
                 }
             }
@@ -392,13 +392,13 @@ public class csArena : csSyncBase
 		{
 			int RID = sync.GetInt();
 			Vector3 position			= sync.GetHalf3();
-			Quaternion rotation			= sync.GetQuternion();
-			csUnitBase xx		= GetUnit(RID);
-			if( xx != null )
+			Quaternion rotation			= sync.GetQuaternion();
+			csUnitBase unit		= GetUnit(RID);
+			if( unit != null )
 			{
-				xx.transform.position	= position;
-				xx.transform.rotation	= rotation;
-                xx.ResetSyncTransform();
+				unit.transform.position	= position;
+				unit.transform.rotation	= rotation;
+                unit.ResetSyncTransform();
 			}
 		}
 	}
@@ -416,7 +416,7 @@ public class csArena : csSyncBase
         }
         string strPath          = sync.GetString();
         UnityEngine.Vector3 pos = sync.GetHalf3();
-        UnityEngine.Quaternion rot = sync.GetQuternion();
+        UnityEngine.Quaternion rot = sync.GetQuaternion();
         int idTeam              = sync.GetInt();
 
         GameObject goNew = (GameObject)GameObject.Instantiate(Resources.Load(strPath), pos, rot);
@@ -522,22 +522,22 @@ public class csArena : csSyncBase
         }
 		lock( UnitList )
 		{
-			foreach( csUnitBase xx in UnitList )
+			foreach( csUnitBase unit in UnitList )
 			{
-				if( xx.RID == RID )
+				if( unit.RID == RID )
 				{
-					AddMessage( string.Format(csText.get(csText.Type.FR_DISCONNECT), xx.player.Name), Color.gray, 10, false);
+					AddMessage( string.Format(csText.get(csText.Type.FR_DISCONNECT), unit.player.Name), Color.gray, 10, false);
 					if( bAmIServer )
 					{
-						csGame.theGame.RequestAreaUpdateDamage(RID, (int)xx.unitTag, 100, xx.ridKiller);
-						csGame.theGame.RequestAreaSafeReturnEarn(RID, 0, xx.player.Win, 0);
+						csGame.theGame.RequestAreaUpdateDamage(RID, (int)unit.unitTag, 100, unit.ridKiller);
+						csGame.theGame.RequestAreaSafeReturnEarn(RID, 0, unit.player.Win, 0);
 					}
 					if (RID == csGame.my.RID)
 					{
 						infoReturn.Reset();
-						infoReturn.UsedStar = (int)100;
+						infoReturn.UsedStar = 100;
 					}
-					DeletePlayer(xx, false);
+					DeletePlayer(unit, false);
 					return;
 				}
 			}
@@ -547,11 +547,11 @@ public class csArena : csSyncBase
 	{
 		lock( UnitList )
 		{
-			csUnitBase xx = GetUnit(RID);
-			if( xx != null )
+			csUnitBase unit = GetUnit(RID);
+			if( unit != null )
 			{
-				if( bAmIServer ) csGame.theGame.RequestAreaSafeReturnEarn( RID, xx.player.Gold, xx.player.Win, xx.player.Gadget);
-				DeletePlayer( xx, true );
+				if( bAmIServer ) csGame.theGame.RequestAreaSafeReturnEarn( RID, unit.player.Gold, unit.player.Win, unit.player.Gadget);
+				DeletePlayer( unit, true );
 			}
 		}
 	}
@@ -587,7 +587,7 @@ public class csArena : csSyncBase
 		goTarget.renderer.material			= (Material)matTargets[(int)type];
 		return goTarget;
 	}
-	public void SetMinimapAttetion( Vector3 position)
+	public void SetMinimapAttention( Vector3 position)
 	{
         if (csGame.bMasterServerMode) return;
 
@@ -606,23 +606,23 @@ public class csArena : csSyncBase
     {
         lock (UnitList)
         {
-            csUnitBase xx = GetUnit(ridFrom);
-            if (xx == null) return;
+            csUnitBase unit = GetUnit(ridFrom);
+            if (unit == null) return;
             for (int i = 0; i < UnitList.Count; i++)
             {
-                if (xx.idTeam != UnitList[i].idTeam && UnitList[i].unitTarget == null && UnitList[i].IsAlive && UnitList[i].GunPower > 0)
+                if (unit.idTeam != UnitList[i].idTeam && UnitList[i].unitTarget == null && UnitList[i].IsAlive && UnitList[i].GunPower > 0)
                 {
                     if ((UnitList[i].posCenter - position).sqrMagnitude <= UnitList[i].Sight_Range * UnitList[i].Sight_Range)
                     {
-                        UnitList[i].unitTarget = xx;
+                        UnitList[i].unitTarget = unit;
                     }
                 }
             }
         }
     }
-    bool findhelper(csUnitBase obj)
+    bool findhelper(csUnitBase unit)
     {
-        return obj != null && obj.RID == RID;
+        return unit != null && unit.RID == RID;
     }
 	public csUnitBase GetUnit(int RID)
 	{
@@ -725,10 +725,10 @@ public class csArena : csSyncBase
                 {
                     if (UnitList[i].IsAlive)
                     {
-						Vector3 xx = (UnitList[i].posCenter - position);
-						float xxz = xx.x*xx.x + xx.z*xx.z;
-                        if (fRangeXZ >= xxz && fRangeY >= xx.y
-							&& xx.y >= -2f)
+						Vector3 diff = (UnitList[i].posCenter - position);
+						float sqrXZ = diff.x*diff.x + diff.z*diff.z;
+                        if (fRangeXZ >= sqrXZ && fRangeY >= diff.y
+							&& diff.y >= -2f)
                         {
                             UnitList[i].AddEffect(e);
                         }
@@ -786,7 +786,7 @@ public class csArena : csSyncBase
 		}
 	}
 
-	public bool IsThrereEnemyExist(Vector3 position, int idAllyTeam, float fRange)
+	public bool IsThereEnemyExist(Vector3 position, int idAllyTeam, float fRange)
 	{
 		fRange *= fRange;
 		lock( UnitList )
@@ -803,7 +803,7 @@ public class csArena : csSyncBase
 			return false;
 		}
 	}
-    public bool IsThrereEnemyExist(csUnitBase unit, float fRange)
+    public bool IsThereEnemyExist(csUnitBase unit, float fRange)
     {
         fRange *= fRange;
         lock (UnitList)
@@ -893,8 +893,8 @@ public class csArena : csSyncBase
 			foreach( int k in helpers )
 			{
 				csNetEventHelper.YouEarn( k, nPrize, csNetEventHelper.BonusType.Gold);
-				csUnitBase xx = GetUnit(k);
-                if ( xx != null && xx.player != null ) xx.player.Gold += nPrize;
+				csUnitBase unit = GetUnit(k);
+                if ( unit != null && unit.player != null ) unit.player.Gold += nPrize;
 			}
 		}
 	}
@@ -1092,24 +1092,24 @@ public class csArena : csSyncBase
     {
         lock (UnitList)
         {
-            foreach (csUnitBase xx in UnitList)
+            foreach (csUnitBase unit in UnitList)
             {
-                if (xx.RID < 0)
+                if (unit.RID < 0)
                 {
-                    xx.SetTeam(csGame.Server_idRuleTeam);
-                    xx.ResetDamageMeter();
+                    unit.SetTeam(csGame.Server_idRuleTeam);
+                    unit.ResetDamageMeter();
                 }
-                else if( xx.player != null && bAmIServer )
+                else if( unit.player != null && bAmIServer )
                 {
-                    if (csGame.Server_idRuleTeam == xx.idNativeTeam)
+                    if (csGame.Server_idRuleTeam == unit.idNativeTeam)
                     {
-                        xx.player.Gold  += 100 * csGame.Server_nResourceLevel;
-                        xx.player.Win   += 10 * (csGame.Server_UnitLevel + 1);
-                        xx.ResetHealth();
+                        unit.player.Gold  += 100 * csGame.Server_nResourceLevel;
+                        unit.player.Win   += 10 * (csGame.Server_UnitLevel + 1);
+                        unit.ResetHealth();
                     }
-                    else xx.player.Win -= 10 * (csGame.Server_UnitLevel + 1);
+                    else unit.player.Win -= 10 * (csGame.Server_UnitLevel + 1);
                 }
-				xx._unitTarget		= null;
+				unit._unitTarget		= null;
             }
         }
         if (myUnit != null)
@@ -1189,10 +1189,9 @@ public class csArena : csSyncBase
             GC.Collect();
             if ( bAmIServer ) 
             {
-                Vector3 xx = UnityEngine.Random.insideUnitSphere * (AreaSize-50) +  new Vector3(200, 0, 200);
-                xx.y = 200;
-                Vector3 dir = xx;
-                csNetEventHelper.DropObject(null, csDropObject.Type.Gadget,1, dir);
+                Vector3 pos = UnityEngine.Random.insideUnitSphere * (AreaSize-50) +  new Vector3(200, 0, 200);
+                pos.y = 200;
+                csNetEventHelper.DropObject(null, csDropObject.Type.Gadget,1, pos);
                 UpdateArmyDB();
             }
         }
@@ -1241,7 +1240,7 @@ public class csArena : csSyncBase
                 blockCountdown = csCountDown.Create(csText.get(csText.Type.OPENWAR_AREALIMIT), 10, () =>
 				{
 					infoReturn.Reset();
-                    infoReturn.UsedStar = (int)100;
+                    infoReturn.UsedStar = 100;
 					if (csGame.net != null) csGame.net.EnterRoom(0);
 					DeletePlayer(myUnit, false);
 				});
@@ -1413,54 +1412,54 @@ public class csArena : csSyncBase
         DrawGUIMessage(true);
     }
     readonly float LineHeight = 18;
-    void DrawGUIMessage(bool bEcho)
+    void DrawGUIMessage(bool bDraw)
     {
         Rect rcAlert = new Rect();
         float yStart = 0;
-		float yScorllTarget = 0;
+		float yScrollTarget = 0;
         int pos = -1;
         do
         {
             // Alert Message Part
             for (int i = 0; i < AlertList.Count; i++)
             {
-                Alert angry = AlertList[i];
+                Alert alert = AlertList[i];
                 do
                 {
-                    yScorllTarget += LineHeight;
-                    pos = angry.strMessage.IndexOf('\n', pos + 1);
+                    yScrollTarget += LineHeight;
+                    pos = alert.strMessage.IndexOf('\n', pos + 1);
                 } while (pos >= 0);
             }
 
-            yScorllAlert = Mathf.SmoothDamp(yScorllAlert, yScorllTarget, ref yStart, 0.1f);
+            yScrollAlert = Mathf.SmoothDamp(yScrollAlert, yScrollTarget, ref yStart, 0.1f);
             yStart = 0;
-            foreach (Alert nofity in AlertList.ToArray())
+            foreach (Alert alert in AlertList.ToArray())
             {
-                nofity.tDuration -= Time.deltaTime;
-                if (nofity.tDuration <= 0)
+                alert.tDuration -= Time.deltaTime;
+                if (alert.tDuration <= 0)
                 {
                     pos = -1;
                     do
                     {
-                        yScorllAlert -= LineHeight;
-                        pos = nofity.strMessage.IndexOf('\n', pos + 1);
+                        yScrollAlert -= LineHeight;
+                        pos = alert.strMessage.IndexOf('\n', pos + 1);
                     } while (pos >= 0);
-                    AlertList.Remove(nofity);
+                    AlertList.Remove(alert);
                     continue;
                 }
                 else
                 {
-                    if (bEcho)
+                    if (bDraw)
                     {
-                        GUI.color = Color.Lerp(new Color(0, 0, 0, 0), nofity.color, nofity.tDuration);
-                        rcAlert.Set(5, csMobileHelper.DefaultScreenHeight * 0.55f - yScorllAlert + yStart, 5, 5);
-                        GUI.Label(rcAlert, nofity.strMessage, GUI.skin.customStyles[5]);
+                        GUI.color = Color.Lerp(new Color(0, 0, 0, 0), alert.color, alert.tDuration);
+                        rcAlert.Set(5, csMobileHelper.DefaultScreenHeight * 0.55f - yScrollAlert + yStart, 5, 5);
+                        GUI.Label(rcAlert, alert.strMessage, GUI.skin.customStyles[5]);
                     }
                     pos = -1;
                     do
                     {
                         yStart += LineHeight;
-                        pos = nofity.strMessage.IndexOf('\n', pos + 1);
+                        pos = alert.strMessage.IndexOf('\n', pos + 1);
                     } while (pos >= 0);
                 }
             }
@@ -1577,13 +1576,13 @@ public class csArena : csSyncBase
 		    }
         }
 	}
-	public void AddNuclearWarnning()
+	public void AddNuclearWarning()
 	{
 		if(csGame.bMasterServerMode) return;
 		AddMessage(csText.get(csText.Type.ARENA_NUKE), Color.magenta, 10, false);
 		if(csMobileHelper.bEffect) PlayOneShot( sndNuclear );
 	}
-	public void AddWarnning(WarnType warn, bool bSound)
+	public void AddWarning(WarnType warn, bool bSound)
 	{
 		if(csGame.bMasterServerMode) return;
 		AddMessage(csText.get(csText.Type.MAPPING_WARN1 + (int)warn), Color.red, 10, false);

@@ -43,7 +43,7 @@ public class csUnitBase : csDestructable
 	public float dCenter { get; protected set; }
 	public float HorsePower = 100;
 	public float BaseTorque = 10;
-	public float BoosterMutiplier = 10;
+	public float BoosterMultiplier = 10;
 	public bool bGuessShot = true;
 	public float GunPower = 10;
 	public float GunPiercing = 1;
@@ -135,7 +135,7 @@ public class csUnitBase : csDestructable
 	protected csDynamic oldDynamics;
 	protected bool isDetected = false;
 	[HideInInspector] public float tmShoot;
-	[HideInInspector] public float tmAttetion;
+	[HideInInspector] public float tmAttention;
 	[HideInInspector] public float tmHit;
 	
 	private float FX_Height;
@@ -420,7 +420,7 @@ public class csUnitBase : csDestructable
 		get { return IsSuffering(Skill.Cloaking); }
 	}
 	
-	public bool IsImumme {
+	public bool IsImmune {
 		get { return IsSuffering(Skill.Phoenix); }
 	}
 
@@ -434,12 +434,12 @@ public class csUnitBase : csDestructable
 		
 		base.OnHit(prj);
 		
-		if(prj.addtionalEffects != null) {
+		if(prj.additionalEffects != null) {
 			if(csArena.bAmIServer)
-				csNetEventHelper.InstantiateEffects(this, ref prj.addtionalEffects);
+				csNetEventHelper.InstantiateEffects(this, ref prj.additionalEffects);
 			
-			prj.addtionalEffects.Clear();
-			prj.addtionalEffects = null;
+			prj.additionalEffects.Clear();
+			prj.additionalEffects = null;
 		}
 		
 		if(unitTarget == null)
@@ -469,10 +469,10 @@ public class csUnitBase : csDestructable
 				w *= 0.5f / effect.nSkillLevel;
 		}
 		
-		if(tmAttetion < Time.time) {
+		if(tmAttention < Time.time) {
 			if(idTeam == csArena.idMyTeam && RID != csGame.my.RID)
-				csArena.theArena.SetMinimapAttetion(transform.position);
-			tmAttetion = Time.time + 10;
+				csArena.theArena.SetMinimapAttention(transform.position);
+			tmAttention = Time.time + 10;
 		}
 		
 		csArena.theArena.HelpMe(transform.position, ridFrom);
@@ -894,14 +894,14 @@ public class csUnitBase : csDestructable
 			case Skill.Phoenix:
 				e.goFX = CreateFloorFX("pfReborn", 1, 0.7f);
 				HoldMotion(true);
-				StartCoroutine(PhieonixReturn());
+				StartCoroutine(PhoenixReturn());
 				break;
 		}
 		
 		return working;
 	}
 
-	private IEnumerator PhieonixReturn() {
+	private IEnumerator PhoenixReturn() {
 		yield return new WaitForSeconds(3);
 		csArena.theArena.DoSafeReturn();
 	}
@@ -1057,7 +1057,7 @@ public class csUnitBase : csDestructable
 					}
 					
 					float burn = Mathf.Min(health_point, (3 + e.nSkillLevel) * tmEngaging);
-					OnDamageImflicted(burn, e.ridFrom, burn);
+					OnDamageInflicted(burn, e.ridFrom, burn);
 					OnHealthReduced(burn, e.ridFrom);
 					UpdateDamageEffect();
 				}
@@ -1315,7 +1315,7 @@ public class csUnitBase : csDestructable
 		csProjectile prj = obj.GetComponent<csProjectile>();
 		
 		if(effectOnBullet != null) {
-			prj.addtionalEffects = effectOnBullet;
+			prj.additionalEffects = effectOnBullet;
 			effectOnBullet = null;
 		}
 		
@@ -1424,7 +1424,7 @@ public class csUnitBase : csDestructable
 			camFollow.camera.fieldOfView = Mathf.Lerp(camFollow.camera.fieldOfView, IsSuffering(Skill.Rush) ? 90 : 60, Time.deltaTime);
 		
 		if(IsSuffering(Skill.Rush))
-			tq = BoosterMutiplier;
+			tq = BoosterMultiplier;
 		
 		if(tq == 0) {
 			tq = ltq;

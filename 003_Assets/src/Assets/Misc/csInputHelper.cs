@@ -439,7 +439,7 @@ public class csInputHelper : csMobileHelper
         return false;
     }
 
-    private bool IsNavigationButtonAvaiable()
+    private bool IsNavigationButtonAvailable()
     {
         foreach (GameObject current in this.Interactives)
             for (int i = 12; i < 16; i++)

@@ -13,7 +13,7 @@ public class csAnimDrone : csAnimUnitBase
     {
         base.Awake();
 
-        BoosterMutiplier = 3.0f;
+        BoosterMultiplier = 3.0f;
         setFactor(transform.localScale.z);
 
         bCanDirectAim = true;

@@ -36,12 +36,12 @@ public class csAnimWarrior : csAnimUnitBase
         return false;
     }
 
-	bool bAttackTrgger;
+	bool bAttackTrigger;
 	public override void SyncRead (ref csNetwork.typeSerialized sync)
 	{
 		base.SyncRead (ref sync);
 		
-		bAttackTrgger = sync.GetBool();
+		bAttackTrigger = sync.GetBool();
 	}
 
 	public override void SyncWrite (ref BinaryWriter bw)
@@ -55,9 +55,9 @@ public class csAnimWarrior : csAnimUnitBase
 	bool bGrounded = true;
 	public override void NextFrame(float tq, float angle)
     {
-		if(bAttackTrgger)
+		if(bAttackTrigger)
 		{
-			bAttackTrgger = false;
+			bAttackTrigger = false;
 			myAnim.Attack(true);
 		}
 

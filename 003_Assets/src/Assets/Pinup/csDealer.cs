@@ -112,12 +112,12 @@ public class csDealer : csUnitBase
             {
 				csNetEventHelper.ShootEvent( csNetEventHelper.NetEvent.Napalm, RID, target.RID, false );
 
-				ExhaleNaplm(target.RID);
+				ExhaleNapalm(target.RID);
             }
         }
     }
 	
-	public void ExhaleNaplm ( int idTarget )
+	public void ExhaleNapalm ( int idTarget )
 	{
         nLeftAux[nScorchingAux]--;
 

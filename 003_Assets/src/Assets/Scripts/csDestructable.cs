@@ -97,16 +97,16 @@ public class csDestructable : csSyncObject {
                 dmg = 0;
             }
         }
-        var dmgImflict = Mathf.Min(dmg, health_point) + dmgAreaOnSpot - dmg;
-        if (dmgImflict > 0)
+        var dmgInflict = Mathf.Min(dmg, health_point) + dmgAreaOnSpot - dmg;
+        if (dmgInflict > 0)
         {
-            OnDamageImflicted(dmgImflict, ridFrom, dmg);
+            OnDamageInflicted(dmgInflict, ridFrom, dmg);
         }
         OnHealthReduced(dmg, ridFrom);
 		return true;
 	}
 
-    protected void OnDamageImflicted(float dmgImflict, int ridFrom, float dmgHealth)
+    protected void OnDamageInflicted(float dmgInflict, int ridFrom, float dmgHealth)
     {
         if (!csArena.bAmIServer)
         {
@@ -114,12 +114,12 @@ public class csDestructable : csSyncObject {
         }
         if (damages != null)
         {
-            RecordDamage(ridFrom, dmgImflict);
+            RecordDamage(ridFrom, dmgInflict);
         }
-        acc_dmg += dmgImflict;
+        acc_dmg += dmgInflict;
         if (ridFrom > 0)
         {
-            csArena.theArena.RecordDamageDeal(ridFrom, dmgImflict, health_point <= dmgHealth);
+            csArena.theArena.RecordDamageDeal(ridFrom, dmgInflict, health_point <= dmgHealth);
         }
     }
 	

@@ -327,21 +327,21 @@ public class csGame : csGameHelper {
 		return true;
 	}
 
-	static public void CallLevel( Scene nLevel, bool bAysnc = false ) {
+	static public void CallLevel( Scene nLevel, bool bAsync = false ) {
 		if( Application.loadedLevel == (int)nLevel ) {
 			theGame.ShowWait( false );
 			return;
 		}
 		LevelHistory.Push( Application.loadedLevel );
-		if( bAysnc )
+		if( bAsync )
 			Application.LoadLevelAsync( (int) nLevel );
 		else
 			Application.LoadLevel( (int) nLevel ) ;
 	}
 	
-	static public void returnLevel( bool bAysnc = false ) {
+	static public void returnLevel( bool bAsync = false ) {
 		int nLevel = LevelHistory.Count > 0 ? (int) LevelHistory.Pop() : (int) Scene.LogIn;
-		if( bAysnc ) 
+		if( bAsync ) 
 			Application.LoadLevelAsync( nLevel );
 		else
 			Application.LoadLevel( nLevel ) ;
@@ -1192,7 +1192,7 @@ public class csGame : csGameHelper {
 				if( net == null ) {
 					net = connection;
 					csNetEventHelper.net = net;
-					net.cbNotification = OnNotificaiton;
+					net.cbNotification = OnNotification;
 					net.cbSystemNotify = OnSystemNotify;
 					resultConnection = null;
 				}else if( net != connection ) {
@@ -1239,7 +1239,7 @@ public class csGame : csGameHelper {
 		}
 	}
 
-	public static void OnNotificaiton( string strMessage, float tAlive = 5 ) {
+	public static void OnNotification( string strMessage, float tAlive = 5 ) {
 		ShortMsgQue.Enqueue( new SystemNotifyMessage( strMessage, tAlive, false ) );
 	}
 
@@ -1416,9 +1416,9 @@ public class csGame : csGameHelper {
 		fResearched |= ( 1 << ( ( idMech * 6 + nOrder ) & 31 ) );
 	}
 	
-	public void RequestRedimBonus( string strRedimCode, OnParseASP cb ) {
+	public void RequestRedeemBonus( string strRedeemCode, OnParseASP cb ) {
 		resultRedeem = cb;
-		net.ReqURL( "ACC_BonusResult.asp?RC=" + csTextFile.StringToBase64URLSafe( strRedimCode ), OnNetwork_AckURL );
+		net.ReqURL( "ACC_BonusResult.asp?RC=" + csTextFile.StringToBase64URLSafe( strRedeemCode ), OnNetwork_AckURL );
 	}
 
 	public void RequestAreaInfo( int id, OnParseASP cb ) {

@@ -5,7 +5,7 @@ using UnityEngine;
  * Description: Projectile controller with target homing characteristic
  */
 public class csGuidedMissile : csProjectile {
-	private csUnitBase unitLaucher = null;
+	private csUnitBase unitLauncher = null;
 	private csUnitBase unitTarget = null;
 	public enum State{
 		Launching = 0,
@@ -52,14 +52,14 @@ public class csGuidedMissile : csProjectile {
         }
         base.Pause();
         unitTarget = null;
-        unitLaucher = null;
+        unitLauncher = null;
     }
 
     public override void Resume()
     {
         base.Resume();
         // CreateTrail
-        if (addtionalEffects != null && pfTrailEffect)
+        if (additionalEffects != null && pfTrailEffect)
         {
             goEffectTrail = (GameObject)Object.Instantiate(pfTrailEffect);
             goEffectTrail.transform.parent = this.transform;
@@ -70,10 +70,10 @@ public class csGuidedMissile : csProjectile {
         tLaunched = Time.realtimeSinceStartup;
         velocity = initVelocity;
         // Find units
-        unitLaucher = csArena.theArena.GetUnit(ridFrom);
+        unitLauncher = csArena.theArena.GetUnit(ridFrom);
         unitTarget = csArena.theArena.GetUnit(ridTo);
         // calulate latency
-        if (unitLaucher != null && unitLaucher.isSyncReceiver)
+        if (unitLauncher != null && unitLauncher.isSyncReceiver)
         {
             float fLatency = csNetwork.fLatency;
             tLaunched -= fLatency; // correct time
@@ -132,8 +132,8 @@ public class csGuidedMissile : csProjectile {
 	public override void reflected(csUnitBase reflecter)
 	{
         // reverse the control
-        unitTarget = unitLaucher;
-        unitLaucher = reflecter;
+        unitTarget = unitLauncher;
+        unitLauncher = reflecter;
         base.reflected(reflecter);
 	}
 }

@@ -4,7 +4,7 @@ public class csHome : csUnitBase
 {
     private int nOldWarnLevel = 0;
     public GameObject Seal;
-    public GameObject warfGate;
+    public GameObject warpGate;
     public GameObject healEffect;
     private float tWarnCool = 0;
     private float tUsed = 0;
@@ -21,7 +21,7 @@ public class csHome : csUnitBase
     {
         base.Start();
         dCenter = -4;
-        warfGate.GetComponent<csRepeatEffect>().SetInfo(this, 0, 1, 1f);
+        warpGate.GetComponent<csRepeatEffect>().SetInfo(this, 0, 1, 1f);
     }
 
     public override void OnDestroyed(int byRID)
@@ -29,7 +29,7 @@ public class csHome : csUnitBase
         base.OnDestroyed(byRID);
         tRevive = System.DateTime.UtcNow.AddSeconds(120);
         Seal.SetActive(false);
-        warfGate.SetActive(true);
+        warpGate.SetActive(true);
         Destroy(goSmoke);
         collider.enabled = false;
     }
@@ -38,7 +38,7 @@ public class csHome : csUnitBase
     {
         tRevive = System.DateTime.MaxValue;
         Seal.SetActive(true);
-        warfGate.SetActive(false);
+        warpGate.SetActive(false);
         base.OnRevive();
         collider.enabled = true;
     }
@@ -54,7 +54,7 @@ public class csHome : csUnitBase
     {
         if (idTeam == csArena.idMyTeam && tWarnCool < Time.time)
         {
-            csArena.theArena.AddWarnning(csArena.WarnType.HomeIsUnderAttack, true);
+            csArena.theArena.AddWarning(csArena.WarnType.HomeIsUnderAttack, true);
             tWarnCool = Time.time + 10f;
         }
         return base.OnDamage(ridFrom, w, h);
@@ -118,7 +118,7 @@ public class csHome : csUnitBase
         }
         int result = csArena.theArena.GetEnemyMinionValue(posCenter, idTeam);
         if(nOldWarnLevel < result){
-            csArena.theArena.AddWarnning(csArena.WarnType.MinionApproaching, true);
+            csArena.theArena.AddWarning(csArena.WarnType.MinionApproaching, true);
         }
         nOldWarnLevel = result;
     }

@@ -6,7 +6,7 @@ using UnityEngine;
  */
 public class csNuclearMissile : csDestructable
 {
-    private csUnitBase unitLaucher;
+    private csUnitBase unitLauncher;
     public Object pfExplodeEffect;
     private float fModifier = 1.0f;
     public GameObject goTrail;
@@ -32,19 +32,19 @@ public class csNuclearMissile : csDestructable
         AfterEffect
     }
 
-    public void SetInfo(csUnitBase unitLaucher, Vector3 posDestination, float fModifier)
+    public void SetInfo(csUnitBase unitLauncher, Vector3 posDestination, float fModifier)
     {
-        this.unitLaucher = unitLaucher;
+        this.unitLauncher = unitLauncher;
         this.posDestination = posDestination;
         this.fModifier = fModifier;
-        this.idTeam = unitLaucher.idTeam;
+        this.idTeam = unitLauncher.idTeam;
     }
 
     public override void Start()
     {
         base.Start();
         state = State.Launching;
-        Vector3 vPitchLevel = this.unitLaucher.transform.localEulerAngles;
+        Vector3 vPitchLevel = this.unitLauncher.transform.localEulerAngles;
         vPitchLevel.x = -90.0f;
         this.transform.localEulerAngles = vPitchLevel;
         this.tobe = this.transform.rotation;
@@ -107,7 +107,7 @@ public class csNuclearMissile : csDestructable
                 state = State.AfterEffect;
                 if (csArena.bAmIServer)
                 {
-                    csArena.theArena.DoAreaHit(this.unitLaucher.RID, goNuking.transform.position, fullDamageRange * fModifier, damageWidth, damageHeight);
+                    csArena.theArena.DoAreaHit(this.unitLauncher.RID, goNuking.transform.position, fullDamageRange * fModifier, damageWidth, damageHeight);
                 }
                 Destroy(this.gameObject);
                 break;
@@ -125,7 +125,7 @@ public class csNuclearMissile : csDestructable
             this.collider.enabled = false;
             this.goNuking = (GameObject)Instantiate(this.pfExplodeEffect);
             goNuking.transform.position = col.contacts[0].point;
-            this.unitLaucher.ResetCam();
+            this.unitLauncher.ResetCam();
         }
     }
 }

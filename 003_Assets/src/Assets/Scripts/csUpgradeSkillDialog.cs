@@ -15,7 +15,7 @@ public class csUpgradeSkillDialog : csDialog
     public GameObject uiResearch;
     public Transform[] tResearchProgress;
 
-    public csSimpleColorLerp lerpComlete;
+    public csSimpleColorLerp lerpComplete;
 
     public int idMech {get; private set;}
 
@@ -197,16 +197,16 @@ public class csUpgradeSkillDialog : csDialog
             });
     }
 
-    private void ProgressResearch(bool byMansStone)
+    private void ProgressResearch(bool bElroRo)
     {
-        if (GetResearchProgress() < 3 && (byMansStone || CheckResearchCondition())) {
+        if (GetResearchProgress() < 3 && (bElroRo || CheckResearchCondition())) {
             csGame.theGame.ShowWait(true);
-            csGame.theGame.RequestResearch(byMansStone, idMech, nOrder,
+            csGame.theGame.RequestResearch(bElroRo, idMech, nOrder,
                 delegate(int idItem) {
                     csGame.theGame.ShowWait(false);
                     csSimpleSpotSound.Create(idItem == -1 ? "ButtonFail" : "SignOfGod", Vector3.zero);
                     if (GetResearchProgress() == 3) { OnResearchCompleted(); }
-                    if (byMansStone && idItem == -1) csGame.theGame.OnShortageOfResource();
+                    if (bElroRo && idItem == -1) csGame.theGame.OnShortageOfResource();
                     
                     oldim = -1;
                 });

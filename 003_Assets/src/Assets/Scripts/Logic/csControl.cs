@@ -445,7 +445,7 @@ public class csControl : csSyncBase, interfaceControl {
 		return hitInfo.point;
 	}
 	
-	public bool GetCoorinate (OnMinimap_Clicked callback) {
+	public bool GetCoordinate (OnMinimap_Clicked callback) {
 		if (OnLocated != null) {
 			return false;
 		}
@@ -866,7 +866,7 @@ public class csControl : csSyncBase, interfaceControl {
 				case csUnitBase.Skill.Mine:
 				case csUnitBase.Skill.AreaSlow:
 				case csUnitBase.Skill.LeaveMeAlone:
-					if (csArena.theArena.IsThrereEnemyExist (myUnit, 60)) {	// not manual!
+					if (csArena.theArena.IsThereEnemyExist (myUnit, 60)) {	// not manual!
 						break;
 					}
 					tLastDrop = Time.time;

@@ -24,7 +24,7 @@ public class csAccountPage : csMobileHelper {
 		csGame.theGame.UpdateName(strCode, delegate(int v) {
 			csGame.theGame.ShowWait(false);
 			if(v == 0) {
-				csGame.OnNotificaiton(csText.get(csText.Type.OPT_NAME_ERROR), 5f);
+				csGame.OnNotification(csText.get(csText.Type.OPT_NAME_ERROR), 5f);
 				msUserName.SetDefault(csGame.my.Name);
 			}
 		});

@@ -87,14 +87,14 @@ public class csOptionsDialog : csDialog {
 		if (csGame.net == null || !csGame.net.isConnected())
 			return;
 		csGame.theGame.ShowWait(true);
-		csGame.theGame.RequestRedimBonus(strCode, delegate(csTextFile src) {
+		csGame.theGame.RequestRedeemBonus(strCode, delegate(csTextFile src) {
 			csGame.theGame.ShowWait(false);
 			if (src.readScene(9)) {
 				csGame.my.Gold = src.getIntArg(0);
 				csGame.nDirty++;
 			}
 			if (src.readScene(10))
-				csGame.OnNotificaiton(src.readWholeSceneText(), 5f);
+				csGame.OnNotification(src.readWholeSceneText(), 5f);
 		});
 	}
 

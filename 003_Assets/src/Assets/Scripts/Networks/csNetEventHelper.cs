@@ -148,7 +148,7 @@ public class csNetEventHelper
 				((csNuker)unit).ShootNuke(sync.GetVector3());
                 break;
             case NetEvent.Napalm:
-                ((csDealer)unit).ExhaleNaplm(sync.GetInt());
+                ((csDealer)unit).ExhaleNapalm(sync.GetInt());
                 break;
 			case NetEvent.ShootAt:
 				unit._Shoot(sync.GetInt(), sync.GetVector3(), sync.GetVector3());

@@ -51,7 +51,7 @@ public class csNetwork {
 		public bool GetBool() { return szStream[nPos++] != 0; }
 		public float GetHalf() { nPos += 2; return (float) BitConverter.ToHalf(szStream, nPos - 2); }
 		public Vector3 GetHalf3() { return new Vector3(GetHalf(), GetHalf(), GetHalf()); }
-		public Quaternion GetQuternion() { return new Quaternion(GetHalf(), GetHalf(), GetHalf(), GetHalf()); }
+		public Quaternion GetQuaternion() { return new Quaternion(GetHalf(), GetHalf(), GetHalf(), GetHalf()); }
 		public Vector3 GetVector3() { return new Vector3(GetFloat(), GetFloat(), GetFloat()); }
 		public string GetString() {
 			int len = szStream[nPos++];

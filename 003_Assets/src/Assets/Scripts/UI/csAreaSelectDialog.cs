@@ -11,7 +11,7 @@ public class csAreaSelectDialog : csDialog {
 	List<csAreaSelectButton> areas = new List<csAreaSelectButton>();
 	csCommandCenter		cc;
 	Quaternion	qLook;
-	Vector2		vEuer;
+	Vector2		vEuler;
 	string		strSVN;
 	public csAdvHelpDialog captain;
 	public static csAreaSelectDialog Create(csCommandCenter cc, Transform uiRoot) {
@@ -34,8 +34,8 @@ public class csAreaSelectDialog : csDialog {
 	}
 	void Update() {
 		mars.localEulerAngles =  new Vector3(
-			Mathf.LerpAngle(mars.localEulerAngles.x, vEuer.x, Time.deltaTime), 
-			Mathf.LerpAngle(mars.localEulerAngles.y, vEuer.y, Time.deltaTime), 
+			Mathf.LerpAngle(mars.localEulerAngles.x, vEuler.x, Time.deltaTime), 
+			Mathf.LerpAngle(mars.localEulerAngles.y, vEuler.y, Time.deltaTime), 
 			mars.localEulerAngles.z
 		);
 	}
@@ -98,8 +98,8 @@ public class csAreaSelectDialog : csDialog {
 		}
 		if(area) {
 			Vector2	v	= area.GetLocation();
-			vEuer.y		= 360*v.x + 180 + 18;
-			vEuer.x		= 180*(v.y-0.5f) + 18;
+			vEuler.y		= 360*v.x + 180 + 18;
+			vEuler.x		= 180*(v.y-0.5f) + 18;
 			msInfo.UpdateText("Area "+area.id+"\n@"+strSVN);
 			msInfo.SetColor(csGame.my.idTeam == area.idTeam ? Color.green : area.idTeam < 0 ? Color.yellow : Color.red);
 			// flag world

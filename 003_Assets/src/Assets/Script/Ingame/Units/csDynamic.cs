@@ -2,18 +2,18 @@ using UnityEngine;
 
 public class csDynamic
 {
-	private bool bKinemetic;
+	private bool bKinematic;
 	private Vector3 velocity;
 	private Vector3 angularVelocity;
 	public void Store(Rigidbody r)
 	{
-		bKinemetic = r.isKinematic;
+		bKinematic = r.isKinematic;
 		velocity = r.velocity;
 		angularVelocity = r.angularVelocity;
 	}
 	public void Restore(Rigidbody r)
 	{
-		r.isKinematic = bKinemetic;
+		r.isKinematic = bKinematic;
 		r.velocity = velocity;
 		r.angularVelocity = angularVelocity;
 	}

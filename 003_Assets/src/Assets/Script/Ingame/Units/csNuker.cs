@@ -140,7 +140,7 @@ public class csNuker : csUnitBase
 		missile.transform.localRotation = Quaternion.identity;
 		var m = missile.GetComponent<csNuclearMissile>();
 		m.SetInfo(this, posGroundZero, fAuxModifier[nUsingAux]);
-		csArena.theArena.AddNuclearWarnning();
+		csArena.theArena.AddNuclearWarning();
 		if(isLocalPlayer)
 		{
 			camFollow.target = missile.transform;
@@ -158,7 +158,7 @@ public class csNuker : csUnitBase
 			{
 				return;
 			}
-			localInput.GetCoorinate(OnCoordinateReceived);
+			localInput.GetCoordinate(OnCoordinateReceived);
 		}
 	}
 	public void ShootNuke (Vector3 position)

@@ -5,7 +5,7 @@ public class csProjectile : csMobileHelper
 	public GameObject pfHit;
 	[HideInInspector]
 	public Vector3 posContact;
-	public List<csEffect> addtionalEffects;
+	public List<csEffect> additionalEffects;
 
 	public int ridFrom;
 	public int ridTo;
@@ -161,10 +161,10 @@ public class csProjectile : csMobileHelper
 		{
 			Destroy(gameObject);
 		}
-		if(addtionalEffects!=null)
+		if(additionalEffects!=null)
 		{
-			addtionalEffects.Clear();
-			addtionalEffects = null;
+			additionalEffects.Clear();
+			additionalEffects = null;
 		}
 	}
 	

@@ -91,7 +91,7 @@ public class csSyncObject : csSyncBase
 			if(bQuaternion)
 			{
 				_sA = transform.rotation;
-				_eA = sync.GetQuternion();
+				_eA = sync.GetQuaternion();
 			}
 			else
 			{

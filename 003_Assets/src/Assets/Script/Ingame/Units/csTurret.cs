@@ -20,7 +20,7 @@ public class csTurret : csUnitBase
 	{
 		if(idTeam == csArena.idMyTeam && tWarnCool < Time.time)
 		{
-			csArena.theArena.AddWarnning(csArena.WarnType.TurretisUnderAttack, true);
+			csArena.theArena.AddWarning(csArena.WarnType.TurretisUnderAttack, true);
 			tWarnCool = Time.time + 10;
 		}
 		return base.OnDamage (ridFrom, w, h);
@@ -83,7 +83,7 @@ public class csTurret : csUnitBase
 	public override void AutomaticUpdate ()
 	{
 		if(unitTarget && IsReady4Use(0)
-		   && csArena.theArena.IsThrereEnemyExist(this, 60) )
+		   && csArena.theArena.IsThereEnemyExist(this, 60) )
 		{
 			DoAction(0, transform.position);
 		}
