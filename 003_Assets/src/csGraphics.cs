@@ -36,14 +36,12 @@ public class csGraphics {
 
 	public static Vector2 WorldToScreenPoint(Camera cam, Vector3 v) {
 		Vector3 vm = cam.WorldToScreenPoint(v);
-		Vector2 r = new Vector2(vm.x, cam.pixelHeight - vm.y);
-		return r;
+		return new Vector2(vm.x, cam.pixelHeight - vm.y);
 	}
 
 	public Vector2 WorldToScreenPoint(Vector3 v) {
 		Vector3 vm = myCam.WorldToScreenPoint(v);
-		Vector2 r = new Vector2(vm.x, myCam.pixelHeight - vm.y);
-		return r;
+		return new Vector2(vm.x, myCam.pixelHeight - vm.y);
 	}
 	
 	public void Translate(float x, float y) {
@@ -132,7 +130,7 @@ public class csGraphics {
 		GUI.color = color;
 		Matrix4x4 savedMatrix = GUI.matrix;
 		
-	    float	angle = Mathf.Atan2(pointB.y - pointA.y, pointB.x - pointA.x) * 180.0f/3.1415927f;
+	    float	angle = Mathf.Atan2(pointB.y - pointA.y, pointB.x - pointA.x) * 180.0f/Mathf.PI;
 		float	lineWidth = (pointA - pointB).magnitude;
 
 	    GUIUtility.RotateAroundPivot(angle, pointA);

@@ -89,7 +89,7 @@ public class csLocale {
 	
 	public static float GetLocaleMoney(int won) {
 		switch (csLocale.getLocale()) {
-		case csLocale.language.ko : return (int)won;
+		case csLocale.language.ko : return won;
 		case csLocale.language.ja : return (float)fWon2Locale[2] * won;
 		default: return (float)(fWon2Locale[1] * won - 0.01f);
 		}

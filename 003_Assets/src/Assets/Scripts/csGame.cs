@@ -367,7 +367,7 @@ public class csGame : csGameHelper {
 		if( tmJobBlock >= 0.0f )
 			return;
 		if( MainJob.Count > 0 ) {
-			switch( (JOB) (int) MainJob.Dequeue() ) {
+			switch( (JOB) MainJob.Dequeue() ) {
 			case JOB.CONNECT:
 				if( net == null || !net.isConnected() ) {
 					MainJob.Enqueue( JOB.IDLE_1SEC );
@@ -482,7 +482,7 @@ public class csGame : csGameHelper {
 		if( tmJobBlock >= 0.0f )
 			return;
 		if( MainJob.Count > 0 ) {
-			switch( (JOB) (int) MainJob.Dequeue() ) {
+			switch( (JOB) MainJob.Dequeue() ) {
 			case JOB.CONNECT:
 				if( net == null || !net.isConnected() ) {
 					MainJob.Enqueue( JOB.IDLE_1SEC );
@@ -519,7 +519,7 @@ public class csGame : csGameHelper {
 				ShowWait( false );
 				csSpotMessage.ClearAll();
 				MainJob.Clear();
-				csTopmostDialog.Create( null, new Vector3(0, 0, 0), csText.get(csText.Type.GARAGE_WARN), csText.get( csText.Type.DLG_NETWORKFAIL ), csText.get( csText.Type.OK ), delegate( int _result ) {
+				csTopmostDialog.Create( null, Vector3.zero, csText.get(csText.Type.GARAGE_WARN), csText.get( csText.Type.DLG_NETWORKFAIL ), csText.get( csText.Type.OK ), delegate( int _result ) {
 					net = null;
 					if( resultConnection != null )
 						resultConnection( "Connection Failed" );
@@ -1026,7 +1026,7 @@ public class csGame : csGameHelper {
 					if (csItemShopDialog.theInstance)
 						csItemShopDialog.theInstance.Tab2Group(bElroRo ? 0 : 1);
 					else {
-						csItemShopDialog dlg = (csItemShopDialog)csItemShopDialog.Create(null);
+						csItemShopDialog dlg = csItemShopDialog.Create(null);
 						dlg.defaultTap = bElroRo ? 0 : 1;
 					}
 				}else if (old != null)
@@ -1166,7 +1166,7 @@ public class csGame : csGameHelper {
 			return;
 		}
 		theGame.ShowWait(true);
-		UpdateBonus( gold, 0, delegate(int cbBonus) {
+		UpdateBonus( gold, 0, delegate(int nValue) {
 			theGame.ShowWait(false);
 		});
 	}
@@ -1260,16 +1260,16 @@ public class csGame : csGameHelper {
 	}
 
 	public void SendNews( bool bBlueChannel, int nColor, string strChat, bool bEcho = false ) {
-		net.Talk( bBlueChannel ? -2 : -3, nColor, 0, UTF8Encoding.UTF8.GetBytes( strChat.ToCharArray() ), bEcho );
+		net.Talk( bBlueChannel ? -2 : -3, nColor, 0, UTF8Encoding.UTF8.GetBytes( strChat ), bEcho );
 	}
 
-	public void ParseNews( byte[] raw, int Color ) {
+	public void ParseNews( byte[] raw, int nColor ) {
 		if( csCommandCenter.theCC == null )
 			return;
 		string[] news = UTF8Encoding.UTF8.GetString( raw ).Split("/"[0]);
 		StringBuilder sb = new StringBuilder(100);
 		sb.AppendFormat(csText.get((csText.Type)int.Parse(news[0])), news);
-		csCommandCenter.theCC.news.AddText(sb.ToString(), new Color32((byte)(Color >> 16 & 0xff), (byte)(Color >> 8 & 0xff), (byte)(Color & 0xff), 255), 60);
+		csCommandCenter.theCC.news.AddText(sb.ToString(), new Color32((byte)(nColor >> 16 & 0xff), (byte)(nColor >> 8 & 0xff), (byte)(nColor & 0xff), 255), 60);
 	}
 
 	public void GoogleUpdatePurchased( int n, string json, string sig, OnInAppResult cb = null ) {
@@ -1469,7 +1469,7 @@ public class csGame : csGameHelper {
 	}
 	
 	public void SimpleNotify( string strTitle = "", string strMessage = "", csDialog.OnDialogResult cb = null ) {
-		csDialog.Create( null, new Vector3( 0, 0, 0 ), strTitle, strMessage, csText.get( csText.Type.OK ), cb );
+		csDialog.Create( null, Vector3.zero, strTitle, strMessage, csText.get( csText.Type.OK ), cb );
 	}
 	
 	public void ShareScreenShot() {

@@ -71,9 +71,9 @@ public class csNetEventHelper
 		case NetEvent.AreaDamage:
 			if(csArena.theArena != null){
 				Vector3 gz = sync.GetVector3();
-				float minDist = sync.GetFloat();
-				float maxDist = sync.GetFloat();
-				csArena.theArena.DoAreaHit(sync.idFrom, gz, minDist, maxDist, sync.GetFloat(), false);
+				float fRange = sync.GetFloat();
+				float dmgW = sync.GetFloat();
+				csArena.theArena.DoAreaHit(sync.idFrom, gz, fRange, dmgW, sync.GetFloat(), false);
 			}
 
 			break;
@@ -295,7 +295,7 @@ public class csNetEventHelper
 			bw.Write((byte) type);
 			bw.Write((byte) level);
 			WriteVector3(ref bw, localPos);
-			bw.Write(600);
+			bw.Write(csDropObject.ALIVE_TIME);
 			SyncObject(idFrom, (byte) NetEvent.DropObject, ((MemoryStream) bw.BaseStream).ToArray(), false);
 		}
 	}

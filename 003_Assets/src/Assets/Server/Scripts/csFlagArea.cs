@@ -68,7 +68,7 @@ public class csFlagArea : csSyncBase {
 
     public override void SyncRead(ref csNetwork.typeSerialized sync)
     {
-        int idTeam = (int)sync.GetInt();
+        int idTeam = sync.GetInt();
         nAccumulated = sync.GetHalf();
 
         if (idTeam != this.idTeam)
@@ -133,7 +133,7 @@ public class csFlagArea : csSyncBase {
             tSeize[i] = 0;
         nAccumulated = 0;
 		trRange.gameObject.SetActive(false);
-        csArena.theArena.DoAreaEffect(transform.position, new csEffect(csUnitBase.Skill.AreaDotRepair, this.RID, 15.0f, (int)(csGame.Server_nResourceLevel + 1)), idTeam, fRange, true, true);
+        csArena.theArena.DoAreaEffect(transform.position, new csEffect(csUnitBase.Skill.AreaDotRepair, this.RID, 15.0f, csGame.Server_nResourceLevel + 1), idTeam, fRange, true, true);
     }
 
     void UpdateGrid()

@@ -179,7 +179,7 @@ public class csMsgLogDialog : csDialog {
         if (bTyping) {
             strChat = strChat.Trim();
             if (strChat.Length > 0) {
-                csGame.net.Talk(0, csGame.my.RID, 0, System.Text.Encoding.UTF8.GetBytes(strChat.ToCharArray()), true);
+                csGame.net.Talk(0, csGame.my.RID, (byte)csNetEventHelper.NetEvent.NetText, System.Text.Encoding.UTF8.GetBytes(strChat), true);
             }
             bTyping = false;                        
         } else {            
