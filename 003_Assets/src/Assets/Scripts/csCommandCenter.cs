@@ -101,7 +101,7 @@ public class csCommandCenter : csMobileHelper {
 		
 		if(csArena.infoReturn != null) {
 			csGame.theGame.ShowWait(true);
-			unitinfo.info.tmWhen = DateTime.UtcNow.AddSeconds((float)csArena.infoReturn.UsedStar * 0.144f * 3600f / 20f);
+			unitinfo.info.tmWhen = DateTime.UtcNow.AddSeconds(csArena.infoReturn.UsedStar * 0.144f * 3600f / 20f);
 			csGame.theGame.LinkRoot();
 			csGame.theGame.ShowInterstitial();
 		}
@@ -172,8 +172,8 @@ public class csCommandCenter : csMobileHelper {
 	private void UpdateArea() {
 		
 		int nArea = (int)GetArea();
-		msPrevArea.UpdateText(csText.get((csText.Type)((int)csText.Type.NAV_MENU1 + (nArea + 3) % 3)), 0f, 0f);
-		msNextArea.UpdateText(csText.get((csText.Type)((int)csText.Type.NAV_MENU1 + (nArea + 5) % 3)), 0f, 0f);
+		msPrevArea.UpdateText(csText.get(csText.Type.NAV_MENU1 + (nArea + 3) % 3), 0f, 0f);
+		msNextArea.UpdateText(csText.get(csText.Type.NAV_MENU1 + (nArea + 5) % 3), 0f, 0f);
 	}
 	
 	private string strCacheRank = string.Empty;
@@ -255,7 +255,7 @@ public class csCommandCenter : csMobileHelper {
 					Zoom(false);
 				}
 				else {
-					csSimpleSpotSound.Create("ButtonFail", default(Vector3));
+					csSimpleSpotSound.Create("ButtonFail");
 				}
 				csGame.theGame.ShowWait(false);
 			});
@@ -266,7 +266,7 @@ public class csCommandCenter : csMobileHelper {
 			if(nIndexInformation < 0) {
 				nIndexInformation = strQuerys.Length - 1;
 			}
-			UpdateDialogText(csText.Type.QUERY_STRING_BEGIN + 15 + nIndexInformation);
+			UpdateDialogText(csText.Type.INT_HELP + nIndexInformation);
 			break;
 
 		case 22:
@@ -274,7 +274,7 @@ public class csCommandCenter : csMobileHelper {
 			if(nIndexInformation >= strQuerys.Length) {
 				nIndexInformation = 0;
 			}
-			UpdateDialogText(csText.Type.QUERY_STRING_BEGIN + 15 + nIndexInformation);
+			UpdateDialogText(csText.Type.INT_HELP + nIndexInformation);
 			break;
 		
 		case 23:
@@ -337,10 +337,10 @@ public class csCommandCenter : csMobileHelper {
 			return;
 		}
 
-		if(typeHelp < csText.Type.QUERY_STRING_BEGIN + 15) {
+		if(typeHelp < csText.Type.INT_HELP) {
 			nForm = 0;
 			dlgAdv = dlgTransport;
-		} else if(typeHelp < csText.Type.QUERY_STRING_BEGIN + 22) {
+		} else if(typeHelp < csText.Type.ENG_HELP) {
 			nForm = 2;
 			dlgAdv = dlgInformation;
 		} else {
@@ -416,7 +416,7 @@ public class csCommandCenter : csMobileHelper {
 				EnableNavigation(false);
 			}
 			UpdateFlag();
-			UpdateDialogText(csText.Type.QUERY_STRING_BEGIN + 15 + nIndexInformation);
+			UpdateDialogText(csText.Type.INT_HELP + nIndexInformation);
 			break;
 
 		case Area.Transport:
@@ -441,7 +441,7 @@ public class csCommandCenter : csMobileHelper {
 			break;
 			
 		case Area.Garage:
-			int nNewRepairTime = RepairElroRo();
+			int nNewRepairMS = RepairElroRo();
 			uiGarage.gameObject.SetActive(unitFocused != null && IsZoom());
 			if(IsZoom()) {
 				camAnim.enabled = false;
@@ -450,9 +450,9 @@ public class csCommandCenter : csMobileHelper {
 					bResetSkill = false;
 					ResetSkill(unitFocused);
 				}
-				if(nDisplayedRepairMS != nNewRepairTime) {
-					nDisplayedRepairMS = nNewRepairTime;
-					UpdateDialogText(nNewRepairTime > 0 ? csText.Type.GARAGE_REPAIR_HELP : csText.Type.GARAGE_HELP_FORCE);
+				if(nDisplayedRepairMS != nNewRepairMS) {
+					nDisplayedRepairMS = nNewRepairMS;
+					UpdateDialogText(nNewRepairMS > 0 ? csText.Type.GARAGE_REPAIR_HELP : csText.Type.GARAGE_HELP_FORCE);
 				}
 			}
 			
@@ -535,7 +535,7 @@ public class csCommandCenter : csMobileHelper {
 		csGame.theGame.ShowWait(true);
 		csGame.theGame.ChangeTeam(1 - csGame.my.idTeam, delegate(int newTeam) {
 			if(newTeam != csGame.my.idTeam) {
-				csSimpleSpotSound.Create("SingleBraaam", default(Vector3));
+				csSimpleSpotSound.Create("SingleBraaam");
 				csGame.my.idTeam = newTeam;
 				csGame.theGame.UpdateFMSTopic();
 				UpdateFlag();
@@ -603,14 +603,14 @@ public class csCommandCenter : csMobileHelper {
 			if(csGame.my.Gadget >= 10) {
 				csGame.theGame.ShowWait(true);
 				csGame.theGame.Sell10GadgetAsMS(GadgetBarterRate(), delegate(int nValue) {
-					csSimpleSpotSound.Create("Operation", default(Vector3));
+					csSimpleSpotSound.Create("Operation");
 					UpdateDialogText(csText.Type.INT_BARTER);
 					csGame.theGame.ShowWait(false);
 				});
 				return true;
 			}
 			else {
-				csSimpleSpotSound.Create("ButtonFail", default(Vector3));
+				csSimpleSpotSound.Create("ButtonFail");
 			}
 		}
 		return false;
@@ -691,9 +691,9 @@ public class csCommandCenter : csMobileHelper {
 	
 	private bool cbForceRepair(int nSelect) {
 		if(nSelect == 1) {
-			int nRequiredGold = RepairElroRo();
+			int nRequiredMS = RepairElroRo();
 			csGame.theGame.ShowWait(true);
-			csGame.theGame.RequestRepair((int)(unitFocused.unitTag), nRequiredGold, delegate(int resultItem) {
+			csGame.theGame.RequestRepair((int)(unitFocused.unitTag), nRequiredMS, delegate(int resultItem) {
 				csGame.theGame.ShowWait(false);
 				UpdateDialogText(csText.Type.ENG_VEHICLE_HELP);
 			});
@@ -855,7 +855,7 @@ public class csCommandCenter : csMobileHelper {
 			foreach(csSkillCommand command in skillCommands) {
 				command.SetUnit(unitFocused);
 			}
-			csSimpleSpotSound.Create("ButtonAction", default(Vector3));
+			csSimpleSpotSound.Create("ButtonAction");
 			csGame.theGame.ShowWait(false);
 		});
 		

@@ -73,8 +73,7 @@ public class csDestructable : csSyncObject {
         var dmgAreaOnSpot = w * h;
         if (armor > 0 && armor_durability > 0)
         {
-            var areaCoat = 0f;
-            areaCoat = Mathf.Min(h / armor, 1) * w * aFactor;
+            var areaCoat = Mathf.Min(h / armor, 1) * w * aFactor;
             if (this.armor_durability - areaCoat <= 0)
             {
                 w *= (areaCoat - armor_durability) / areaCoat;
@@ -202,14 +201,14 @@ public class csDestructable : csSyncObject {
         }
         ridKiller = rid;
         if (damages == null) return;
-        csDamageMeter tmp = damages.Find(obj => obj.RID == rid);
-        if( tmp == null)
+        csDamageMeter meter = damages.Find(obj => obj.RID == rid);
+        if( meter == null)
         {
             damages.Add(new csDamageMeter(rid, fImpact));
         }
         else
         {
-            tmp.fImpact += fImpact;
+            meter.fImpact += fImpact;
         }
     }
 

@@ -22,8 +22,8 @@ public class csRescaler : MonoBehaviour
 		Camera cam = (camera != null)? camera: Camera.main;		
 		
 		// calculate ratio
-		ry = (float)(cam.pixelHeight) / csMobileHelper.DefaultScreenHeight;
-		rx = (float)(cam.pixelWidth) / csMobileHelper.DefaultScreenWidth;
+		ry = cam.pixelHeight / csMobileHelper.DefaultScreenHeight;
+		rx = cam.pixelWidth / csMobileHelper.DefaultScreenWidth;
 		
 		
 		

@@ -87,11 +87,11 @@ public class csScrollView : csMobileHelper
 		
 		Bounds bb = csGraphics.GetBounds(objScroll, bIgnoreText);
 
-		Vector2 vPos = (Vector2)(document.position + orgViewport - bb.min);
+		Vector2 vPos = document.position + orgViewport - bb.min;
 		vPos += vOffset;
 		document.position = new Vector3(vPos.x, vPos.y, document.position.z); 
 		
-		Vector2 Size = (Vector2)(document.InverseTransformPoint(bb.max)-document.InverseTransformPoint(bb.min));
+		Vector2 Size = document.InverseTransformPoint(bb.max)-document.InverseTransformPoint(bb.min);
 		Size += vOffset;
 		dragger.UpdateScrollRect(document.localPosition.x, document.localPosition.y, Size.x, Size.y );
 	}

@@ -44,7 +44,7 @@ public class csTutorialManager : csMobileHelper
 	void Update ()
 	{
 		if(dlg==null&&nSubStep==-1){
-			dlg=csAdvHelpDialog.Create((csText.Type)(nStep+csText.Type.TUTORIAL1),3,OnUserReact);
+			dlg=csAdvHelpDialog.Create(nStep+csText.Type.TUTORIAL1,3,OnUserReact);
 			return;
 		}
 		InCC();

@@ -23,8 +23,8 @@ public class csUpgradeSkillDialog : csDialog
 
     public static csDialog Create(int idMech, UnitSpec spec)
     {
-        GameObject prefab = (GameObject)Instantiate(Resources.Load("UI/pfMCDialog_UpgradeSkill"));
-        csUpgradeSkillDialog dlg = prefab.GetComponent<csUpgradeSkillDialog>();
+        GameObject go = (GameObject)Instantiate(Resources.Load("UI/pfMCDialog_UpgradeSkill"));
+        csUpgradeSkillDialog dlg = go.GetComponent<csUpgradeSkillDialog>();
         dlg.idMech = idMech;
         dlg.orgSpec = spec;
         dlg.spec = new UnitSpec(spec);
@@ -84,7 +84,7 @@ public class csUpgradeSkillDialog : csDialog
         int iSkill = (int)csSkillCommand.AvailSkills[idMech, nOrder];
         iconSkill.renderer.material.mainTexture = (Texture)csControl.texSkills[iSkill];
 
-        msTitle.UpdateText(csText.get(csText.Type.GARAGE_UNITSKILL).Split('/')[iSkill] + " Lv." + (1 + spec.GetSkinBonusLevel((UnitSpec.Spec)(nOrder + 12))));
+        msTitle.UpdateText(csText.get(csText.Type.GARAGE_UNITSKILL).Split('/')[iSkill] + " Lv." + (1 + spec.GetSkinBonusLevel(UnitSpec.Spec.Skill1Power + nOrder)));
         msMsg.UpdateText(csMsText.AutoLineFeed(csText.get(csText.Type.GARAGE_UNITSKILLHELP).Split('/')[iSkill], 25));
         if (uiResearch.activeSelf) {
             UpdateResearchText(); 
@@ -98,7 +98,7 @@ public class csUpgradeSkillDialog : csDialog
         int nOrder = csSkillCommand.GetSkillIndex(idMech, skill);
         string skillname = csText.get(csText.Type.GARAGE_UNITSKILL).Split('/')[(int)skill];
         if (spec != null) {
-            skillname = skillname + "\nLv." + (1 + spec.GetOrgLevel((UnitSpec.Spec)(nOrder + 12)));
+            skillname = skillname + "\nLv." + (1 + spec.GetOrgLevel(UnitSpec.Spec.Skill1Power + nOrder));
         }
         return skillname;
     }
@@ -108,7 +108,7 @@ public class csUpgradeSkillDialog : csDialog
         int skill = (int)csSkillCommand.AvailSkills[idMech, nOrder];
         int tAcc = csUnitBase.SkillAccCount[skill];
         int value;
-        float modifier = spec.GetTotal((UnitSpec.Spec)(12 + nOrder));
+        float modifier = spec.GetTotal(UnitSpec.Spec.Skill1Power + nOrder);
         if (tAcc > 1) {
             tAcc += (int)((modifier - 1) * 10); 
         }
@@ -117,7 +117,7 @@ public class csUpgradeSkillDialog : csDialog
 
         string[] str = (csText.get(csText.Type.GARAGE_UNITSKILLINFO)).Split('/');
 
-        sInfo = string.Format(str[0], (csUnitBase.SkillCoolTime[skill]/ spec.GetTotal((UnitSpec.Spec)(6 + nOrder))));
+        sInfo = string.Format(str[0], (csUnitBase.SkillCoolTime[skill]/ spec.GetTotal(UnitSpec.Spec.Skill1CoolTime + nOrder)));
 
         fv = csUnitBase.SkillEngaging[skill]* modifier;
         if (fv > 0) sInfo += "\n" + string.Format(str[1], fv);

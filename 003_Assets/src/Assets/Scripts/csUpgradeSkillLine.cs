@@ -17,7 +17,7 @@ public class csUpgradeSkillLine : csMobileHelper {
 
     public void SetSkill(bool bCoolTime, int nOrder)
     {
-        type = (UnitSpec.Spec)((bCoolTime ? 6 : 12) + nOrder);
+        type = (bCoolTime ? UnitSpec.Spec.Skill1CoolTime : UnitSpec.Spec.Skill1Power) + nOrder;
         bDirty = true;
     }
     
@@ -28,7 +28,7 @@ public class csUpgradeSkillLine : csMobileHelper {
 			int level = dlg.spec.GetSkinBonusLevel(type);
             string lv = (level == 2) ? "MAX" : string.Format("Lv.{0:D}", level + 1);
 	        msValue.UpdateText(lv);
-            ((Renderer)bar.renderer).material.SetFloat("_Ratio", level * 0.5f);
+            bar.renderer.material.SetFloat("_Ratio", level * 0.5f);
         }
     }
 }

@@ -7,7 +7,7 @@ public class csTransporter : csMobileHelper
 	float fPowerRatio=1;
 	float fHoverHeight=30;
 	// Animation Info
-	Animator obj;
+	Animator ani;
 	int hkTrust,hkLiftOff,hkCargoOpen;
 
 	Vector3 posOrg;
@@ -21,7 +21,7 @@ public class csTransporter : csMobileHelper
 	{
 		posOrg=transform.position;
 		qOrg=transform.rotation;
-		obj=GetComponent<Animator>();
+		ani=GetComponent<Animator>();
 		hkTrust=Animator.StringToHash("fTrust");
 		hkLiftOff=Animator.StringToHash("bLiftOff");
 		hkCargoOpen=Animator.StringToHash("bCargoOpen");
@@ -40,11 +40,11 @@ public class csTransporter : csMobileHelper
 	}
 	bool isName(string name,int nLayer=0)
 	{
-		return obj.GetCurrentAnimatorStateInfo(nLayer).IsName(name);
+		return ani.GetCurrentAnimatorStateInfo(nLayer).IsName(name);
 	}
 	bool isTag(string tag,int nLayer=0)
 	{
-		return obj.GetCurrentAnimatorStateInfo(nLayer).IsTag(tag);
+		return ani.GetCurrentAnimatorStateInfo(nLayer).IsTag(tag);
 	}
 
 	public bool isIdle(){
@@ -54,7 +54,7 @@ public class csTransporter : csMobileHelper
 	public void Hover(float targetHeight){
 		fHoverHeight=targetHeight;
 		fPowerRatio=1;
-		obj.SetFloat(hkTrust,1);
+		ani.SetFloat(hkTrust,1);
 		nextAction=Action.Hover;
 	}
 	void Hovering()
@@ -76,16 +76,16 @@ public class csTransporter : csMobileHelper
 		}
 		switch(nextAction){
 		case Action.OpenCargo:
-			obj.SetFloat(hkTrust,0);
+			ani.SetFloat(hkTrust,0);
 			if(rigidbody.velocity.magnitude<0.1f){
-				obj.SetBool(hkCargoOpen,true);
+				ani.SetBool(hkCargoOpen,true);
 				csSimpleSpotSound.Create("ButtonAction",Vector3.zero);
 				nextAction=Action.Idle;
 			}
 			break;
 		case Action.LiftOff:
-			if(obj.GetBool(hkCargoOpen)){
-				obj.SetBool(hkCargoOpen,false);
+			if(ani.GetBool(hkCargoOpen)){
+				ani.SetBool(hkCargoOpen,false);
 			} else {
 				if(isName("StandBy"))Hover(30);
 			}
@@ -100,23 +100,23 @@ public class csTransporter : csMobileHelper
 			if(bChanged){
 				fHoverHeight=0;
 				fPowerRatio=1;
-				obj.SetBool(hkLiftOff,false);
-				obj.SetFloat(hkTrust,1);
-				obj.SetBool(hkCargoOpen,false);
+				ani.SetBool(hkLiftOff,false);
+				ani.SetFloat(hkTrust,1);
+				ani.SetBool(hkCargoOpen,false);
 			}
 			if(isName("StandBy"))Hover(-5);
 			break;
 		case Action.Fly:
 			if(bChanged){
-				obj.SetBool(hkLiftOff,false);
-				obj.SetFloat(hkTrust,1f);
+				ani.SetBool(hkLiftOff,false);
+				ani.SetFloat(hkTrust,1f);
 			}
-			if(obj.GetBool(hkCargoOpen)){
-				obj.SetBool(hkCargoOpen,false);
+			if(ani.GetBool(hkCargoOpen)){
+				ani.SetBool(hkCargoOpen,false);
 			} else {
 				if(isTag("cargo open"))break;
 				if(transform.position.y>5f){
-					obj.SetBool(hkLiftOff,true);
+					ani.SetBool(hkLiftOff,true);
 					rigidbody.AddRelativeForce(Vector3.back*fTrust*2);
 				}
 				rigidbody.AddRelativeForce(Vector3.up*fTrust*1.5f);

@@ -49,7 +49,7 @@ public class csAreaSelectButton : csSimpleButton {
 	protected override void OnClick()
 	{
 		focused = this;
-		csSimpleSpotSound.Create("Button", default(Vector3));
+		csSimpleSpotSound.Create("Button");
 		base.OnClick();
 	}
 }

@@ -16,9 +16,9 @@ public class csUnitDecorator : MonoBehaviour
 			part.gameObject.SetActive(part.name.Contains(szKey) || part.name.Contains("(*)"));
 			if(bRID_Serialize){
 				for(int j=0; j<part.childCount; j++){
-					csSyncBase syncL = part.GetChild(j).GetComponent<csSyncBase>();
-					if(syncL){
-						syncL.RID = nSyncStart--;
+					csSyncBase sync = part.GetChild(j).GetComponent<csSyncBase>();
+					if(sync){
+						sync.RID = nSyncStart--;
 					}
 				}
 			}

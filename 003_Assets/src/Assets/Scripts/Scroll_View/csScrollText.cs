@@ -77,7 +77,7 @@ public class csScrollText : MonoBehaviour
 	
 	public void AddText(string text,Color color,float tAlive=60)
 	{
-		GameObject obj=null;
+		GameObject go=null;
 		csMsText txtNews=null;
 
 		foreach(article item in news.ToArray()){
@@ -95,10 +95,10 @@ public class csScrollText : MonoBehaviour
 		
 		if(txtNews==null)
 		{
-			obj = (GameObject) Instantiate(pfText);
-			obj.transform.localScale=2.5f*Vector3.one;
-			obj.transform.parent=transform;
-			txtNews= obj.GetComponent<csMsText>();
+			go = (GameObject) Instantiate(pfText);
+			go.transform.localScale=2.5f*Vector3.one;
+			go.transform.parent=transform;
+			txtNews= go.GetComponent<csMsText>();
 		}
 
 		if(txtNews.sft){

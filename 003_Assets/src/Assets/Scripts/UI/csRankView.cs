@@ -12,8 +12,8 @@ public class csRankView : csDialog
 
 	public static csDialog Create(MonoBehaviour root)
 	{
-		GameObject obj=(GameObject)Instantiate(Resources.Load(strDialogPrefab));
-		csDialog dlg=obj.GetComponent<csDialog>();
+		GameObject go=(GameObject)Instantiate(Resources.Load(strDialogPrefab));
+		csDialog dlg=go.GetComponent<csDialog>();
 		dlg.root=root;
 		return dlg;
 	}
