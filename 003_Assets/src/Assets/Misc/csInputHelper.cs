@@ -360,8 +360,7 @@ public class csInputHelper : csMobileHelper
         Interaction(GamePad.BTN_L2, MakeGrid(GetAxis(Axis.LeftTrigger, false), 0.3f) == 1f);
         Interaction(GamePad.BTN_R2, MakeGrid(GetAxis(Axis.RightTrigger, false), 0.3f) == 1f);
 
-        bool bAction = false;
-        bAction = Interaction(GamePad.BTN_LEFT, NavAction.x == -1f);
+        bool bAction = Interaction(GamePad.BTN_LEFT, NavAction.x == -1f);
         bAction |= Interaction(GamePad.BTN_RIGHT, NavAction.x == 1f);
         bAction |= Interaction(GamePad.BTN_UP, NavAction.y == 1f);
         bAction |= Interaction(GamePad.BTN_DOWN, NavAction.y == -1f);
@@ -442,7 +441,7 @@ public class csInputHelper : csMobileHelper
     private bool IsNavigationButtonAvailable()
     {
         foreach (GameObject current in this.Interactives)
-            for (int i = 12; i < 16; i++)
+            for (int i = (int)GamePad.BTN_LEFT; i <= (int)GamePad.BTN_DOWN; i++)
                 if (current.name.Contains(mapCmd[i]) && this.IsAvailable(current))
                     return true;
 
@@ -457,19 +456,19 @@ public class csInputHelper : csMobileHelper
 
     private void FindNavButton(string key)
     {
-        foreach (GameObject gameObject in this.Interactives)
+        foreach (GameObject go in this.Interactives)
         {
-            if (gameObject == null)
+            if (go == null)
             {
                 return;
             }
-            if (key == null || gameObject.name.Contains(key))
+            if (key == null || go.name.Contains(key))
             {
-                if (!this.IsAvailable(gameObject))
+                if (!this.IsAvailable(go))
                 {
                     continue;
                 }
-                this.NavFocus = gameObject;
+                this.NavFocus = go;
                 return;
             }
         }
@@ -490,7 +489,7 @@ public class csInputHelper : csMobileHelper
         else
             iNavAction = Vector2.zero;
 
-        float candidate = 0.75f;
+        float minDot = 0.75f;
         foreach (GameObject to in Interactives)
         {
             if (to.name.Contains("(nn)"))   // no navigate
@@ -501,7 +500,7 @@ public class csInputHelper : csMobileHelper
 
             // direction vector for normalization
             Rect toRect = GetScreenRect(to);
-            candidate = 0.75f;
+            minDot = 0.75f;
             Vector2 direction;
             if (to.layer == 0)
                 direction = toRect.center - oldRect.center;
@@ -510,10 +509,10 @@ public class csInputHelper : csMobileHelper
                 direction = GetDistanceRect(toRect, oldRect);
                 if (direction == Vector2.zero)
                     direction = toRect.center - oldRect.center;
-                candidate = 0f;
+                minDot = 0f;
             }
 
-            if (iNavAction != Vector2.zero && Vector2.Dot(direction.normalized, iNavAction.normalized) <= candidate)
+            if (iNavAction != Vector2.zero && Vector2.Dot(direction.normalized, iNavAction.normalized) <= minDot)
                 continue;
 
             float distance = direction.magnitude;
@@ -708,7 +707,7 @@ public class csInputHelper : csMobileHelper
         // calc draw rect
         Rect rc = new Rect();
         rc.Set(anchor.x, anchor.y,
-            (int)tex.width * 24 / (int)tex.height, 24);		// 24px high, width keeps the texture's aspect
+            tex.width * 24 / tex.height, 24);		// 24px high, width keeps the texture's aspect
         rc.x -= rc.width / 2f;
         rc.y -= rc.height;
 
@@ -722,8 +721,7 @@ public class csInputHelper : csMobileHelper
         Rect rect = new Rect();
 
         // initial range calc.
-        Vector3 min = cam.WorldToScreenPoint(bound.center);
-        rect.center = min;	// start position
+        rect.center = cam.WorldToScreenPoint(bound.center);	// start position
         for (int x = -1; x <= 1; x++)
             for (int y = -1; y <= 1; y++)
                 for (int z = -1; z <= 1; z++)

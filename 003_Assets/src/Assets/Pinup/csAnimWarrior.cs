@@ -123,13 +123,13 @@ public class csAnimWarrior : csAnimUnitBase
 
     void OnCollisionEnter(Collision col)
     {
-        if (col.gameObject.layer == 15)
+        if (col.gameObject.layer == (int)csUnitBase.Layer.Ground)
             bGrounded = true;
     }
 
     void OnCollisionExit(Collision col)
     {
-        if(col.gameObject.layer == 15)
+        if(col.gameObject.layer == (int)csUnitBase.Layer.Ground)
             bGrounded = false;
     }
 }

@@ -46,7 +46,7 @@ public class csDealer : csUnitBase
         base.RevisionControl();
         GunPower = 5.5f;
         GunPiercing = 2.75f;
-        csUnitBase.SkillCoolTime[12] = 12;
+        csUnitBase.SkillCoolTime[(int)Skill.Scorch] = 12;
 
         // 장갑을 성능실험 중 top heavy 문제 발생
         armor = 6f; org_AP = 60f;
@@ -134,7 +134,7 @@ public class csDealer : csUnitBase
 
         nOutletOrder = ++nOutletOrder % 12;
 
-        goClone.layer = 12;
+        goClone.layer = (int)Layer.Projectile;
         csGuidedMissile comp = goClone.GetComponent<csGuidedMissile>();
         comp.SetMaxSpeed(MaxPrjSpeed);
 		comp.ridFrom = RID;

@@ -7,7 +7,7 @@ public class csGadget : csDropObject
     public override void Start()
     {
         base.Start();
-        gameObject.layer = 0x0D;
+        gameObject.layer = (int)csUnitBase.Layer.Interactive;
 
         transform.position = DropPoint() + Vector3.up;
     }
@@ -30,7 +30,7 @@ public class csGadget : csDropObject
         Vector3 from = transform.position;
         from.y = 200;
         RaycastHit hit;
-        if (Physics.Raycast(from, -Vector3.up, out hit, 1000.0f,  1<<0x0F)) {
+        if (Physics.Raycast(from, -Vector3.up, out hit, 1000.0f,  1<<(int)csUnitBase.Layer.Ground)) {
             return hit.point;
         }
 

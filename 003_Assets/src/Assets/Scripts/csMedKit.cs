@@ -15,7 +15,7 @@ public class csMedKit : csDropObject {
             goMarker = csArena.theArena.SetMinimapMarker(transform.position, csArena.MarkerType.MedKit);
         }
 
-        gameObject.layer = 0x0D;
+        gameObject.layer = (int)csUnitBase.Layer.Interactive;
         transform.Translate(0, 2, 0);
     }
 

@@ -26,7 +26,7 @@ public class csMine : csDropObject
 
         collider.enabled = false;
         RaycastHit hit;
-        if (Physics.Raycast(new Ray(transform.position + Vector3.up, Vector3.down), out hit, 100, 1 << 15)) {
+        if (Physics.Raycast(new Ray(transform.position + Vector3.up, Vector3.down), out hit, 100, 1 << (int)csUnitBase.Layer.Ground)) {
             transform.position = hit.point;
             if (bEffect) audio.Play();
 

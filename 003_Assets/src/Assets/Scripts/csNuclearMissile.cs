@@ -84,7 +84,7 @@ public class csNuclearMissile : csDestructable
                     if (audio.isPlaying)
                         audio.Stop();
                     state = State.Fly2Destination;
-                    this.gameObject.layer = 12;
+                    this.gameObject.layer = (int)csUnitBase.Layer.Projectile;
                     Destroy(this.gameObject, 30);
                 }
                 break;

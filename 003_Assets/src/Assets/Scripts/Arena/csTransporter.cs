@@ -127,7 +127,7 @@ public class csTransporter : csMobileHelper
 
 	void OnCollisionEnter(Collision col)
 	{
-		if(col.gameObject.layer==15 && nextAction==Action.Hover){
+		if(col.gameObject.layer==(int)csUnitBase.Layer.Ground && nextAction==Action.Hover){
 			nextAction=Action.OpenCargo;
 		}
 	}

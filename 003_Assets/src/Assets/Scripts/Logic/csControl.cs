@@ -6,7 +6,7 @@ public class csControl : csSyncBase, interfaceControl {
 	// interfaceControl implementation	
 	private Vector2 lastRelativeMousePosition;
 	
-	[HeaderAttribute ("Controls- Local")]
+	[Header ("Controls- Local")]
 	public Camera unitCam;	
 	private Transform tOnMap;
 	public Collider colJOG;
@@ -43,28 +43,28 @@ public class csControl : csSyncBase, interfaceControl {
 	private Quaternion orgRotation;
 	private int nCorner;
 	
-	[HeaderAttribute ("Navigation")]
+	[Header ("Navigation")]
 	public float Nav_A, Nav_T;
 	private NavMeshPath navPath;
 	private GameObject goNavGoal;
 
 	private UnityEngine.Object pfSkillBlock;
 
-	[HeaderAttribute ("Patrol")]
+	[Header ("Patrol")]
 	public Vector3[] patrol;
 	private int nNextPatrol;	
 	private bool bPatrolForward = true;
 	public bool bLinkTail2Head = true;
 	
-	[HeaderAttribute ("Regen")]
+	[Header ("Regen")]
 	public int ReviveAfterSecond = 30;
 	private float tReviveTimer;
 
-	[RangeAttribute (0f, 1f)]
-	[HeaderAttribute ("AI")]
+	[Range (0f, 1f)]
+	[Header ("AI")]
 	public float fAggressive = 0.5f;
 	
-	[HeaderAttribute ("Runway point")]
+	[Header ("Runway point")]
 	public Vector3 posEscape = Vector3.zero;
 	
 	protected Vector3 vTarget;
@@ -259,8 +259,8 @@ public class csControl : csSyncBase, interfaceControl {
 			return false;
 		}
 		RaycastHit raycastHit;
-		for (int nTouches = 0; nTouches < Input.touchCount; nTouches++) {
-			Touch touch = Input.GetTouch (nTouches);
+		for (int i = 0; i < Input.touchCount; i++) {
+			Touch touch = Input.GetTouch (i);
 			if (touch.phase == TouchPhase.Began || touch.phase == TouchPhase.Moved) {
 				Ray r = Camera.main.ScreenPointToRay (touch.position);
 				if (Physics.Raycast (r, out raycastHit, Mathf.Infinity, (1<<8))) {
@@ -440,7 +440,7 @@ public class csControl : csSyncBase, interfaceControl {
 		float mmSize = GetMinimapScale ();
 		worldPos = new Vector3 (rPos.x * mmSize/colMap.bounds.extents.x + mmSize/2, 50, rPos.y * mmSize/colMap.bounds.extents.y + mmSize/2);
 		RaycastHit hitInfo;
-		Physics.Raycast (new Ray (worldPos, Vector3.down), out hitInfo, 100, 1<<15);
+		Physics.Raycast (new Ray (worldPos, Vector3.down), out hitInfo, 100, 1<<(int)csUnitBase.Layer.Ground);
 		
 		return hitInfo.point;
 	}
