@@ -292,7 +292,7 @@ public class csUnitBase : csDestructable
 		for(int i = 0; i < 2; i++) {
 			tmAuxCool[i] = SkillCoolTime[(int)typeAux[i]];
 			tmAuxEngage[i] = SkillEngaging[(int)typeAux[i]];
-			nLeftAux[i] = nAccAux[i] = (int)SkillAccCount[(int)typeAux[i]];
+			nLeftAux[i] = nAccAux[i] = SkillAccCount[(int)typeAux[i]];
 		}
 		
 		if(typeAux.Length > 2 && typeAux[2] != Skill.None) {
@@ -332,9 +332,9 @@ public class csUnitBase : csDestructable
 		for(int i = 0; i < 2; i++) {
 			int skillIndex = csSkillCommand.GetSkillIndex(unitIndex, typeAux[i]);
 			
-			tmAuxCool[i] /= spec.GetTotal((UnitSpec.Spec)(6 + skillIndex));
+			tmAuxCool[i] /= spec.GetTotal(UnitSpec.Spec.Skill1CoolTime + skillIndex);
 			
-			fAuxModifier[i] = spec.GetTotal((UnitSpec.Spec)(12 + skillIndex));
+			fAuxModifier[i] = spec.GetTotal(UnitSpec.Spec.Skill1Power + skillIndex);
 			tmAuxEngage[i] *= fAuxModifier[i];
 			
 			if(nAccAux[i] > 1) {
@@ -389,7 +389,7 @@ public class csUnitBase : csDestructable
 		if(idNewTeam == 1)
 			matUsed.color = Color.red;
 		else if(idNewTeam == 0)
-			matUsed.color = new Color(0, 0.234375f, 0.66015625f);
+			matUsed.color = ColorBlueTeam;
 		else
 			matUsed.color = new Color(1, 174f / 255, 0, 1);
 		
@@ -1064,8 +1064,8 @@ public class csUnitBase : csDestructable
 				return true;
 			
 			case Skill.Phoenix:
-				Color zeroTeam = (idTeam == 1) ? Color.red : ColorBlueTeam;
-				Color dying = Mathf.Sin(Time.time * 24) >= 1 - e.tDuration / 2.5f ? Color.yellow : zeroTeam;
+				Color teamColor = (idTeam == 1) ? Color.red : ColorBlueTeam;
+				Color dying = Mathf.Sin(Time.time * 24) >= 1 - e.tDuration / 2.5f ? Color.yellow : teamColor;
 				matUsed.color = Color.Lerp(matUsed.color, dying, 0.4f);
 				break;
 		}

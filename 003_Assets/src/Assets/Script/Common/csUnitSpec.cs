@@ -136,7 +136,7 @@ public class UnitSpec
 	public void ApplySpecString( csUnitBase.Type type , string strSpec , 
 		                         Spec fromSpec = Spec.AP , Spec toSpec = Spec.idSkin)
 	{
-		for( Spec s = fromSpec ; (int)s <= (int)toSpec ; ++s)
+		for( Spec s = fromSpec ; s <= toSpec ; ++s)
 			Set( s , 0 );
 		
 		if( strSpec == null ||  strSpec == string.Empty )
@@ -144,11 +144,11 @@ public class UnitSpec
 						
 		int i = 0;
 		
-		for( Spec s = fromSpec ; (int)s <= (int)toSpec ; ++s)
+		for( Spec s = fromSpec ; s <= toSpec ; ++s)
 		{
 			if( i < strSpec.Length)
 			{
-				int bonus = (int)(strSpec[i++] - '0');		
+				int bonus = strSpec[i++] - '0';		
 				
 				if( s == Spec.idSkin )
 					bonus = 7200 + (int)type + bonus * 5;
@@ -169,7 +169,7 @@ public class UnitSpec
 		for( var i = 0 ; i < modifier.Length ; ++i)
 		{
 			int val = modifier[i];
-			if( i == 26 && val > 0)
+			if( i == (int)Spec.idSkin && val > 0)
 				val = (val - 7200) / 5;
 			str += (char)('0' + val);
 		}

@@ -44,8 +44,7 @@ public class csNuker : csUnitBase
 		base.OnDestroyed (byRID);
 		for(int i=0; i< Wheels.Length; ++i)
 		{
-			var w = Wheels[i];
-			w.brakeTorque = float.MaxValue;
+			Wheels[i].brakeTorque = float.MaxValue;
 		}
 	}
 	public GameObject aniBody;

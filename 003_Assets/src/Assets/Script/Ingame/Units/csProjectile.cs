@@ -226,10 +226,10 @@ public class csProjectile : csMobileHelper
 				}
 				return;
 			case (int)Layers.Unit:
-				var hitRID = hit.collider.attachedRigidbody;
-				if(hitRID)
+				var hitBody = hit.collider.attachedRigidbody;
+				if(hitBody)
 				{
-					var unit = hitRID.gameObject.GetComponent<csUnitBase>();
+					var unit = hitBody.gameObject.GetComponent<csUnitBase>();
 					if(unit != null && unit.RID == ridFrom)
 					{
 						return;

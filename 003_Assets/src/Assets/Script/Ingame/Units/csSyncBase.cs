@@ -33,12 +33,12 @@ public class csSyncBase : csMobileHelper {
 		}
 	}
 	public int RID = 0;
-	protected byte syncType = 3;
+	protected byte syncType = (byte)csNetEventHelper.NetEvent.NetStream;
 	public static Dictionary<int, csSyncBase> Syncs = new Dictionary<int, csSyncBase>();
 	
 	public virtual void OnDestroy()
 	{
-		if(syncType == 3)
+		if(syncType == (byte)csNetEventHelper.NetEvent.NetStream)
 		{
 			Syncs.Remove(RID);
 		}
@@ -48,7 +48,7 @@ public class csSyncBase : csMobileHelper {
 	{
 		// syncRoot is master type
 		syncRoot = root;
-		if(syncType == 3)
+		if(syncType == (byte)csNetEventHelper.NetEvent.NetStream)
 		{
 			Syncs.Add(RID, this);
 		}
