@@ -1046,9 +1046,9 @@ public class csArena : csSyncBase
         if (bAmIServer && csGame.Server_idRuleTeam >= 0 && tNewShooted < Time.realtimeSinceStartup - 60)
         {
             tNewShooted = Time.realtimeSinceStartup;
-			int category = (csGame.Server_RoomID == 1 || csGame.Server_RoomID == 7) ? 87 : 77;
+			int category = (csGame.Server_RoomID == 1 || csGame.Server_RoomID == 7) ? (int)csText.Type.NEWS_CAPITAL_ATTACKED : (int)csText.Type.NEWS_AREA_ATTACKED;
 			csGame.theGame.SendNews(csGame.Server_idRuleTeam == 0, 0xff0000, category + "/" + csGame.Server_RoomID );
-			category = (csGame.Server_RoomID == 1 || csGame.Server_RoomID == 7) ? 88 : 78;
+			category = (csGame.Server_RoomID == 1 || csGame.Server_RoomID == 7) ? (int)csText.Type.NEWS_CAPITAL_LOST : (int)csText.Type.NEWS_AREA_CAPTURED;
 			csGame.theGame.SendNews(csGame.Server_idRuleTeam == 1, 0x00ff00, category + "/" + csGame.Server_RoomID );
         }
         if (myUnit)
@@ -1083,9 +1083,9 @@ public class csArena : csSyncBase
         csGame.theGame.RequestAreaOwnerChanged(csGame.Server_RoomID, newFlag.idTeam);
         csGame.Server_idRuleTeam = newFlag.idTeam;
 		csNetEventHelper.ShootEvent(csNetEventHelper.NetEvent.OwnerChange, newFlag.idTeam, true);
-		int category = (csGame.Server_RoomID == 1 || csGame.Server_RoomID == 7) ? 88 : 78;
+		int category = (csGame.Server_RoomID == 1 || csGame.Server_RoomID == 7) ? (int)csText.Type.NEWS_CAPITAL_LOST : (int)csText.Type.NEWS_AREA_CAPTURED;
 		csGame.theGame.SendNews(csGame.Server_idRuleTeam == 1, 0xffa000, category + "/" + csGame.Server_RoomID );
-		csGame.theGame.SendNews(csGame.Server_idRuleTeam == 0, 0xff00ff, 80 + "/" + csGame.Server_RoomID );
+		csGame.theGame.SendNews(csGame.Server_idRuleTeam == 0, 0xff00ff, (int)csText.Type.NEWS_AREA_CAPTURE + "/" + csGame.Server_RoomID );
     }
 
     public void OnChangeOwnerTeam()

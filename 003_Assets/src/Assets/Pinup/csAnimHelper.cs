@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class csAnimHelper
 {
-    protected Animator obj;
+    protected Animator animator;
 
     protected int stbAlive;
 
@@ -10,7 +10,7 @@ public class csAnimHelper
 
     public virtual void Initialize( Animator animator)
     {
-        obj = animator;
+        this.animator = animator;
 
         stbAlive = Animator.StringToHash("bAlive");
 
@@ -20,38 +20,38 @@ public class csAnimHelper
 
     public void Pause( bool bPause)
     {
-        obj.enabled = !bPause;
+        animator.enabled = !bPause;
     }
 
     public bool isTag(string tag, int nLayer = 0)
     {
-        return obj.GetCurrentAnimatorStateInfo(nLayer).IsTag(tag);
+        return animator.GetCurrentAnimatorStateInfo(nLayer).IsTag(tag);
     }
     
     public override string ToString()
     {
-        var n = obj.runtimeAnimatorController.ToString();
+        var n = animator.runtimeAnimatorController.ToString();
         int pos = n.IndexOf('(');
         return pos > 0 ? n.Substring(0,pos) : n;
     }
 
     public virtual void UpdateState(csUnitBase unit)
     {
-        obj.SetBool(stbAlive, unit.health_point > 0);
+        animator.SetBool(stbAlive, unit.health_point > 0);
     }
 
     public virtual void Walk(float V)
     {
-        obj.SetFloat(stVMove, V);
+        animator.SetFloat(stVMove, V);
     }
 
     public virtual void Turn(float H)
     {
-        obj.SetFloat(stHMove, H);
+        animator.SetFloat(stHMove, H);
     }
 
     public virtual void LookTarget(Transform from, Vector3 target)
     {
-        obj.SetLookAtPosition(target + from.position);
+        animator.SetLookAtPosition(target + from.position);
     }
 }

@@ -24,25 +24,25 @@ public class csAnimWarriorHelper : csAnimHelper
 
     public void WalkSpeed(float v)
     {
-        if (obj.GetCurrentAnimatorStateInfo(0).nameHash == walkStateHash)
-            obj.speed = v;
+        if (animator.GetCurrentAnimatorStateInfo(0).nameHash == walkStateHash)
+            animator.speed = v;
     }
 
     public bool IsAttack()
     {
-        return obj.GetBool(stOnAttack);
+        return animator.GetBool(stOnAttack);
     }
 
     public void OnDamage()
     {
-        obj.SetTrigger(stOnDamage);
+        animator.SetTrigger(stOnDamage);
     }
 
     public void Attack(bool bOn)
     {
         if (bOn)
-            obj.SetTrigger(stOnAttack);
+            animator.SetTrigger(stOnAttack);
         else
-            obj.ResetTrigger(stOnAttack);
+            animator.ResetTrigger(stOnAttack);
     }
 }

@@ -219,7 +219,7 @@ public class csUpgradeSkillDialog : csDialog
     {
         csGame.EnableSkill(idMech, nOrder);
         if (nOrder == 5) {
-            csGame.theGame.SendNews(csGame.my.idTeam == 0, 0x00a0ff, (82 + idMech) + "/" + csGame.my.RID + "/" + csGame.my.Name, true);
+            csGame.theGame.SendNews(csGame.my.idTeam == 0, 0x00a0ff, ((int)csText.Type.NEWS_CLOAK + idMech) + "/" + csGame.my.RID + "/" + csGame.my.Name, true);
         }
 
         string[] texts = csText.get(csText.Type.RD_CONGRATULATION).Split('/');

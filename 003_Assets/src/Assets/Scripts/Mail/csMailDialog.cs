@@ -74,7 +74,7 @@ public class csMailDialog : csDialog {
 
 	public override bool OnClick(int idButton, object param)
 	{
-		switch((int)idButton)
+		switch(idButton)
 		{
 		case 1:	CallGroup(Page.WriteMail);	return true;
 		case 2:	CallGroup(Page.SentList);	return true;

@@ -107,7 +107,7 @@ public class csMailLine : csSimpleButton {
 	}
 	
 	public override bool OnClick(int idButton, object param) { 
-		switch((int)idButton) {
+		switch(idButton) {
 		case -1:	if(!IsDeletable() ) return false; OnDelete();	break;
 		case  1:	if(!IsProceedable()) return false; OnProceed();	break;
 		case  2:	if(!IsReplyable()  ) return false; OnReply();	break;

@@ -163,7 +163,7 @@ public class csMailList : csMobileHelper {
 		if(bSent && idButton != -1 && idButton != 4) return false;
 
 		Mail mail = (Mail)param;
-		switch((int)idButton)
+		switch(idButton)
 		{
 		default:
 			selected = mail;

@@ -66,7 +66,7 @@ public class csWriteMail : csMobileHelper {
 
 	public override bool OnClick(int idButton, object param)
 	{
-		switch((int)idButton) {
+		switch(idButton) {
 		default:
 			if(idButton >= 0 && idButton < inputs.Length) {
 				if(editing != null) editing.UpdateText();

@@ -19,9 +19,9 @@ public class csAccountPage : csMobileHelper {
 			btnServer.gameObject.SetActive(false);
 	}
 	
-	public void OnNameChange(string strCode) {
+	public void OnNameChange(string strName) {
 		csGame.theGame.ShowWait(true);
-		csGame.theGame.UpdateName(strCode, delegate(int v) {
+		csGame.theGame.UpdateName(strName, delegate(int v) {
 			csGame.theGame.ShowWait(false);
 			if(v == 0) {
 				csGame.OnNotification(csText.get(csText.Type.OPT_NAME_ERROR), 5f);
@@ -39,7 +39,7 @@ public class csAccountPage : csMobileHelper {
 
 	public override bool OnClick(int idButton, object param)
 	{
-		switch((int)idButton)
+		switch(idButton)
 		{
 		case 103:	// Connect Facebook
 			break;

@@ -103,8 +103,8 @@ public class csAreaSelectDialog : csDialog {
 			msInfo.UpdateText("Area "+area.id+"\n@"+strSVN);
 			msInfo.SetColor(csGame.my.idTeam == area.idTeam ? Color.green : area.idTeam < 0 ? Color.yellow : Color.red);
 			// flag world
-			psRed.emissionRate	= (float)(area.nRed) / psRed.startLifetime;
-			psBlue.emissionRate	= (float)(area.nBlue) / psBlue.startLifetime;
+			psRed.emissionRate	= area.nRed / psRed.startLifetime;
+			psBlue.emissionRate	= area.nBlue / psBlue.startLifetime;
 		}
 	}
 	override public bool OnClick(int idButton, object param) {

@@ -6,8 +6,8 @@ public class csYellDialog : csDialog
     new protected static string strDialogPrefab = "UI/pfMCDialog_Yell";
     public static csDialog Create(MonoBehaviour root)
     {
-        GameObject prefab = (GameObject)Instantiate(Resources.Load(csYellDialog.strDialogPrefab));
-        csDialog dlg = prefab.GetComponent<csDialog>();
+        GameObject go = (GameObject)Instantiate(Resources.Load(csYellDialog.strDialogPrefab));
+        csDialog dlg = go.GetComponent<csDialog>();
         dlg.root = root;
         return dlg;
     }
@@ -16,15 +16,15 @@ public class csYellDialog : csDialog
     private string strMsg = string.Empty;
 
 
-    public void OnNameChange(string strCode)
+    public void OnMessageChange(string strMessage)
     {
-        strMsg = strCode;
+        strMsg = strMessage;
     }
 
     public override void Awake()
     {
         base.Awake();
-        inputMessage.cbResult = OnNameChange;
+        inputMessage.cbResult = OnMessageChange;
     }
 
     public override void Start()
@@ -50,8 +50,8 @@ public class csYellDialog : csDialog
                         csGame.theGame.ShowWait(false);
                         Close();
                         if (v == 0) {
-                            csGame.theGame.SendNews(csGame.my.idTeam == 0, (int)0xffffff,
-                                76 + "/" 
+                            csGame.theGame.SendNews(csGame.my.idTeam == 0, 0xffffff,
+                                (int)csText.Type.NEWS_FREE + "/" 
                                 + csGame.my.RID + "/" + csGame.my.Name + "/" + strMsg, true);
                         } else {
                             csSimpleSpotSound.Create("ButtonFail", Vector3.zero);

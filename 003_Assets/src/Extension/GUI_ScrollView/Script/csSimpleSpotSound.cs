@@ -13,7 +13,7 @@ public class csSimpleSpotSound : csMobileHelper {
 	{
 		if( !bEffect ) return;
 		GameObject go = (GameObject)Instantiate(GetPrefab(), position, Quaternion.identity );
-		go.audio.clip = (AudioClip)Resources.Load("Sound/"+strSound)as AudioClip;
+		go.audio.clip = Resources.Load("Sound/"+strSound)as AudioClip;
 	}
 	
 	

@@ -35,8 +35,8 @@ public class csSimpleTextView : csMobileHelper {
 		base.Start();
 		if( strPath != null ) setText(strPath);
 	
-		ry = (float)Screen.height / csMobileHelper.DefaultScreenHeight;
-		rx = (float)Screen.width / csMobileHelper.DefaultScreenWidth;		
+		ry = Screen.height / csMobileHelper.DefaultScreenHeight;
+		rx = Screen.width / csMobileHelper.DefaultScreenWidth;		
 	}
 
 	public void setText( string strPath ) 
