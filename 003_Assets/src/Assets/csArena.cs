@@ -91,7 +91,7 @@ public class csArena : csSyncBase
 	csCountDown countdown = null;
 	public float  fTimeUsed = 0;
 
-    public bool bDityScore = true;
+    public bool bDirtyScore = true;
     [HideInInspector]
     public List<csUnitBase> UnitList = new List<csUnitBase>();
 
@@ -316,7 +316,7 @@ public class csArena : csSyncBase
 			break;
 		}
 		isClient			= !bAmIServer;
-        bDityScore			= true;
+        bDirtyScore			= true;
 
         CheckIDConflict();
 
@@ -473,7 +473,7 @@ public class csArena : csSyncBase
             cc.netInput = new NetControl();
             if (bAmIServer) cc.EnableDamageMeter();
         }
-        bDityScore = true;
+        bDirtyScore = true;
 	}
 	public void CenterMinimap(bool bCenter)
 	{
@@ -1043,9 +1043,9 @@ public class csArena : csSyncBase
             if (unitDead.RID > 0) csNetEventHelper.DropObject(unitDead, csDropObject.Type.Gadget, 1, new Vector3());
 		}
 
-        if (bAmIServer && csGame.Server_idRuleTeam >= 0 && tNewShooted < Time.realtimeSinceStartup - 60)
+        if (bAmIServer && csGame.Server_idRuleTeam >= 0 && tNewsSent < Time.realtimeSinceStartup - 60)
         {
-            tNewShooted = Time.realtimeSinceStartup;
+            tNewsSent = Time.realtimeSinceStartup;
 			int category = (csGame.Server_RoomID == 1 || csGame.Server_RoomID == 7) ? (int)csText.Type.NEWS_CAPITAL_ATTACKED : (int)csText.Type.NEWS_AREA_ATTACKED;
 			csGame.theGame.SendNews(csGame.Server_idRuleTeam == 0, 0xff0000, category + "/" + csGame.Server_RoomID );
 			category = (csGame.Server_RoomID == 1 || csGame.Server_RoomID == 7) ? (int)csText.Type.NEWS_CAPITAL_LOST : (int)csText.Type.NEWS_AREA_CAPTURED;
@@ -1069,7 +1069,7 @@ public class csArena : csSyncBase
 
     public void OnSomeFlagCaptured(csFlagArea newFlag)
     {
-        bDityScore = true;
+        bDirtyScore = true;
         if (!bAmIServer) return;
         GivePrize2SeizeTeam(newFlag);
         
@@ -1146,7 +1146,7 @@ public class csArena : csSyncBase
         if (nHelped++ == 0 && csGame.my.Level() <= 2)
             csMsgLogDialog.theLog.addHelp((csGame.Server_idRuleTeam == csGame.my.idTeam) ? csText.Type.TRN_SAFEANDSOUND1 : csText.Type.TRN_SAFEANDSOUND2, 0);
         if (rid > 0) strAmount += "(" + GetUnitName(rid) + ")";
-        theArena.bDityScore = true;
+        theArena.bDirtyScore = true;
         AddMessage(strAmount, (nAmount >= 0) ? c : Color.red, 10, false);
     }
     int nHelped = 0, _nRed = 0, _nBlue = 0;
@@ -1163,7 +1163,7 @@ public class csArena : csSyncBase
     }
 	#endregion
 
-    float tNewShooted = 0;
+    float tNewsSent = 0;
     public void Update()
     {
 		fTimeUsed += Time.deltaTime;
@@ -1264,8 +1264,8 @@ public class csArena : csSyncBase
     private void CheckAreaEscape()
     {
         if (myUnit == null) return;
-		if(bDityScore){
-			bDityScore = false;
+		if(bDirtyScore){
+			bDirtyScore = false;
 			UpdateScore();
 		}
 
@@ -1364,7 +1364,7 @@ public class csArena : csSyncBase
             {
 			    deleting.Delete(bSafeReturn);
             }
-            bDityScore = true;
+            bDirtyScore = true;
         }	
     }
 

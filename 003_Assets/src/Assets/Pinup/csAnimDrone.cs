@@ -23,7 +23,7 @@ public class csAnimDrone : csAnimUnitBase
     {
         base.Start();
 
-        wingRight.a.y = wingLeft.a.y = 1200f;
+        wingRight.vRotate.y = wingLeft.vRotate.y = 1200f;
     }
 
     public override void ProduceDestroyedEffect()

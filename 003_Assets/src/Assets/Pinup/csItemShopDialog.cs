@@ -36,7 +36,7 @@ public class csItemShopDialog : csInAppShopDialog
         if (csCommandCenter.unitFocused)
             idMech = (int)csCommandCenter.unitFocused.unitTag;
 
-        Tab2Group(defaultTap);
+        Tab2Group(defaultTab);
     }
 
     void Update()
@@ -86,5 +86,5 @@ public class csItemShopDialog : csInAppShopDialog
         return base.OnClick(idButton, param);
     }
 
-    public int defaultTap = 0;
+    public int defaultTab = 0;
 }

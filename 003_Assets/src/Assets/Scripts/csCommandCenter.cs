@@ -229,19 +229,19 @@ public class csCommandCenter : csMobileHelper {
 			break;
 			
 		case 10:
-			csItemShopDialog.Create().defaultTap = 0;
+			csItemShopDialog.Create().defaultTab = 0;
 			break;
 		
 		case 11:
-			csItemShopDialog.Create().defaultTap = 1;
+			csItemShopDialog.Create().defaultTab = 1;
 			break;
 		
 		case 12:
-			csItemShopDialog.Create().defaultTap = 2;
+			csItemShopDialog.Create().defaultTab = 2;
 			break;
 			
 		case 13:
-			csItemShopDialog.Create().defaultTap = 3;
+			csItemShopDialog.Create().defaultTab = 3;
 			break;
 			
 		case 14:

@@ -312,7 +312,7 @@ public class csGame : csGameHelper {
 			csDialog.OnDialogResult yes = delegate(int i) {
 				if( i == 1 ) {
 					csOptionsDialog dlg = csOptionsDialog.Create( this );
-					dlg.defaultTap = 1;
+					dlg.defaultTab = 1;
 					dlg.SetCallBack( delegate(int j) {
 						Application.LoadLevel( "LogIn" );
 						return true;
@@ -1027,7 +1027,7 @@ public class csGame : csGameHelper {
 						csItemShopDialog.theInstance.Tab2Group(bElroRo ? 0 : 1);
 					else {
 						csItemShopDialog dlg = csItemShopDialog.Create(null);
-						dlg.defaultTap = bElroRo ? 0 : 1;
+						dlg.defaultTab = bElroRo ? 0 : 1;
 					}
 				}else if (old != null)
 					old.SetActive(true);

@@ -27,7 +27,7 @@ public class csControl : csSyncBase, interfaceControl {
 	public csUnitBase myUnit;
 	[HideInInspector]
 	public csUnitBase unitNewTarget = null;
-	private float rtAgressive = 0.5f;
+	private float rtAggressive = 0.5f;
 
 	private int fidJOG = -1, fidDragCam = -1;
 	private Color colorAvail = new Color (0, 0.5f, 0);
@@ -133,7 +133,7 @@ public class csControl : csSyncBase, interfaceControl {
 				
 				myUnit.bAutoFire = true;	// client will be obeyed the command packet
 			}
-			rtAgressive = fAggressive;
+			rtAggressive = fAggressive;
 		}
 		if (connection == From.Local) {
 			constSyncDuration = 0.1f;	// faster sync, client don't need bandwidth
@@ -478,18 +478,18 @@ public class csControl : csSyncBase, interfaceControl {
 		}
 		if (posArrived == posEscape) {
 			tRegenBaseHeal = Time.time + 300;
-			rtAgressive = 1.0f;
+			rtAggressive = 1.0f;
 			myUnit.ResetHealth ();
 			myUnit.AddEffect (new csEffect (csUnitBase.Skill.RepairSelf, myUnit.RID, 10, 3));
 		}
 	}
 	
 	private float tRegenBaseHeal;
-	private float tNoStear;
+	private float tNoSteer;
 	private float tLastDrop;
 	private void DoPatrol () {
 		if (Want2Flee ()) {
-			rtAgressive = 0;
+			rtAggressive = 0;
 			if (myUnit.bAutoFire) {
 				myUnit.bAutoFire = false;
 				path = null;
@@ -654,14 +654,14 @@ public class csControl : csSyncBase, interfaceControl {
 			Nav_T = Mathf.Lerp (Nav_T, tA, 0.05f);
 		}
 		if (IsArrivedAt (posStuck, 5) && Nav_T != 0) {
-			tNoStear += Time.deltaTime;
-			if (tNoStear > 10) {
-				tNoStear = 0;
+			tNoSteer += Time.deltaTime;
+			if (tNoSteer > 10) {
+				tNoSteer = 0;
 				path = null;
 			}
 		} else {
 			posStuck = myUnit.navCenter;
-			tNoStear = 0;
+			tNoSteer = 0;
 		}
 		if (Nav_T == 0 && myUnit.ltq < 0) {
 			myUnit.ltq = 0;
@@ -786,7 +786,7 @@ public class csControl : csSyncBase, interfaceControl {
 	}
 	
 	protected virtual bool Want2Attack () {
-		if (rtAgressive >= 0.5f) {
+		if (rtAggressive >= 0.5f) {
 			return true;
 		}
 		return myUnit.IsDamaged;
@@ -799,10 +799,10 @@ public class csControl : csSyncBase, interfaceControl {
 		if (!myUnit.IsEngaged && myUnit.IsDamaged) {
 			return true;
 		}
-		if (rtAgressive >= 0.5f) {
-			return myUnit.health_point / myUnit.org_HP < 1 - (rtAgressive - 0.5f) * 2;
+		if (rtAggressive >= 0.5f) {
+			return myUnit.health_point / myUnit.org_HP < 1 - (rtAggressive - 0.5f) * 2;
 		}
-		return myUnit.armor_durability / myUnit.org_AP < 1 - (rtAgressive) * 2;	// 0.5일때 0 ~ 1일때 -0.5
+		return myUnit.armor_durability / myUnit.org_AP < 1 - (rtAggressive) * 2;	// 0.5일때 0 ~ 1일때 -0.5
 	}
 
 	private void OnWant2Fight () {
@@ -897,7 +897,7 @@ public class csControl : csSyncBase, interfaceControl {
 		myUnit.ResetSyncTransform ();
 		myUnit.gameObject.SetActive (true);
 		myUnit.OnRevive ();
-		rtAgressive = fAggressive;
+		rtAggressive = fAggressive;
 	}
 
 	private void OnDragCam (Vector2 xy) {

@@ -14,7 +14,7 @@ public class Mail	{
 	public int bNew;
 	public System.DateTime tmWhen;
 
-	public csMailLine cs;
+	public csMailLine line;
 
 	public Mail(int id, int fromRID, int toRID, int nType, int nParam, int bNew, int tmWhen, string strParam, string name, string FID) {
 		this.id = id;
@@ -113,8 +113,8 @@ public class csMailList : csMobileHelper {
 
 		foreach (Mail eachMail in mails) {
 			Transform t;
-			if(eachMail.cs != null)
-				t = eachMail.cs.transform;
+			if(eachMail.line != null)
+				t = eachMail.line.transform;
 			else
 				t = CreateLine(pfLine, eachMail);
 
@@ -137,8 +137,8 @@ public class csMailList : csMobileHelper {
 			return match.id == id;
 		});
 		if(r != null) {
-			if(r.cs != null)
-				Destroy(r.cs.gameObject);
+			if(r.line != null)
+				Destroy(r.line.gameObject);
 
 			if(r.bNew > 0) csGame.nNewMail --;
 			else		   csGame.nOldMail --;
@@ -151,7 +151,7 @@ public class csMailList : csMobileHelper {
 		GameObject go = (GameObject)Instantiate(pf);
 		go.transform.localScale *= transform.lossyScale.x;
 		csMailLine view = go.GetComponent<csMailLine>();
-		info.cs = view;
+		info.line = view;
 		view.handler = this;
 		view.UpdateInfo(info);
 		return go.transform;
@@ -179,7 +179,7 @@ public class csMailList : csMobileHelper {
 					int nMS   = mail.nType == 2 ? mail.nParam : 0;
 					csGame.theGame.UpdateBonus(nGold, nMS, delegate(int cbBonus) { 
 						csGame.theGame.ShowWait(false);
-						mail.cs.bDirty = true;
+						mail.line.bDirty = true;
 					});
 				} else {
 					csGame.theGame.ShowWait(false);

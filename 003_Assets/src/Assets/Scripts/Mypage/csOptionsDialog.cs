@@ -7,7 +7,7 @@ public class csOptionsDialog : csDialog {
 	public csSimpleTrigger[] toggles;
 	public csMsText[] msGraphics;
 	public csMsInputBox inputRedeem;
-	public int defaultTap = 0;
+	public int defaultTab = 0;
 
 	protected static string strDialogPrefab = "UI/pfMCDialog_Options";
 	static string[] strGraphicsKey = {"Quality", "Texture", "AA", "AF"};
@@ -62,7 +62,7 @@ public class csOptionsDialog : csDialog {
 			toggles[i].bTrigger = flags[i];
 		inputRedeem.cbResult = OnRedeem;
 		UpdateGraphicsText();
-		Tab2Group(defaultTap);
+		Tab2Group(defaultTab);
 	}
 
 	void Tab2Group(int nTab) {

@@ -5,7 +5,7 @@ public class csEscapeArea : MonoBehaviour
     public int idTeam;
     public ParticleSystem ring;
 
-    Color[] clrPosession = new Color[]{
+    Color[] clrPossession = new Color[]{
         new Color(0.00f, 0.235f, 0.66f),
         new Color(0.66f, 0.00f, 0.00f)
     };
@@ -18,7 +18,7 @@ public class csEscapeArea : MonoBehaviour
 
     void Start()
     {
-        ring.startColor = clrPosession[idTeam == csArena.idMyTeam ? 0 : 1];
+        ring.startColor = clrPossession[idTeam == csArena.idMyTeam ? 0 : 1];
     }
 
     void OnTriggerEnter(Collider other)

@@ -22,7 +22,7 @@ public class csFlagArea : csSyncBase {
     csSimpleRotate rotateRing;
     
 
-    Color[] clrPosession = new Color[]{
+    Color[] clrPossession = new Color[]{
         Color.white,
         new Color(0.00f, 0.235f, 0.66f),
         new Color(0.66f, 0.00f, 0.00f)
@@ -76,7 +76,7 @@ public class csFlagArea : csSyncBase {
             this.idTeam = idTeam;
             UpdateLine();
 
-            csArena.theArena.bDityScore = true;
+            csArena.theArena.bDirtyScore = true;
             if (idTryTeam >= 0) OnCapture();
         }
     }
@@ -86,7 +86,7 @@ public class csFlagArea : csSyncBase {
         {
             idTeam = -1;
             ExpireSync();
-            csArena.theArena.bDityScore = true;
+            csArena.theArena.bDirtyScore = true;
         }
 
         if (nAccumulated >= 1 && idTryTeam >= 0)
@@ -152,7 +152,7 @@ public class csFlagArea : csSyncBase {
     void UpdateLine()
     {
         if (csGame.bMasterServerMode) return;
-        line.SetColors(clrPosession[idTeam + 1], clrPosession[idTeam + 1]);
+        line.SetColors(clrPossession[idTeam + 1], clrPossession[idTeam + 1]);
     }
 
     void UpdateRing()
@@ -161,10 +161,10 @@ public class csFlagArea : csSyncBase {
         if (audio && csMobileHelper.bEffect && !audio.isPlaying) audio.Play();
         trRange.localScale = Vector3.one * fRange;
 
-        ring.startColor = clrPosession[idTryTeam + 1];
+        ring.startColor = clrPossession[idTryTeam + 1];
         int v = tSeize[0] > tSeize[1] ? 1 : -1;
         float fSpeed = Mathf.Max(tSeize[0], tSeize[1]) / time2Change;
-        rotateRing.a.z = Mathf.Lerp(rotateRing.a.z, v * 120 * fSpeed, Time.deltaTime);
+        rotateRing.vRotate.z = Mathf.Lerp(rotateRing.vRotate.z, v * 120 * fSpeed, Time.deltaTime);
         if (audio && csMobileHelper.bEffect) audio.pitch = 1 + Mathf.Abs(fSpeed) * 0.5f;
     }
     void OnTriggerEnter(Collider c)

@@ -13,7 +13,7 @@ public class csFlagMovement : MonoBehaviour {
         rflag = transform.FindChild("Cloth:Flag").renderer;
 	}
 
-    float NA(float a)
+    float NormalizeAngle(float a)
     {
         a = (a + 360) % 360;
         if (a > 180) return a - 360;
@@ -30,12 +30,12 @@ public class csFlagMovement : MonoBehaviour {
 
             if (yFreeze)
             {
-                fDir = Mathf.LerpAngle(fDir, Mathf.Clamp(NA(transform.localEulerAngles.y), min, max), Time.deltaTime);
+                fDir = Mathf.LerpAngle(fDir, Mathf.Clamp(NormalizeAngle(transform.localEulerAngles.y), min, max), Time.deltaTime);
                 transform.localEulerAngles = new Vector3(0, fDir, 0);
             }
             else
             {
-                fDir = Mathf.LerpAngle(fDir, Mathf.Clamp(NA(transform.localEulerAngles.x), min, max), Time.deltaTime);
+                fDir = Mathf.LerpAngle(fDir, Mathf.Clamp(NormalizeAngle(transform.localEulerAngles.x), min, max), Time.deltaTime);
                 transform.localEulerAngles = new Vector3(fDir, 0, 0);
             }
 

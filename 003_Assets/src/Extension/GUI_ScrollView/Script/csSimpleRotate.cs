@@ -1,10 +1,10 @@
 using UnityEngine;
 
 public class csSimpleRotate : csMobileHelper {
-	public Vector3 a = new Vector3(0,0,0);
+	public Vector3 vRotate = new Vector3(0,0,0);
 	
 	void Update()
     {
-		transform.Rotate(a*Time.deltaTime);
+		transform.Rotate(vRotate*Time.deltaTime);
 	}
 }
